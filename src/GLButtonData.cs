@@ -43,7 +43,7 @@ public class GLButtonData : MonoBehaviour
 	//--------------------------------------------
 	public void Input_Click()
 	{
-
+		if (!string.IsNullOrEmpty(url)) Application.OpenURL(url);
 	}
 
 }//class

@@ -284,10 +284,12 @@ public class GameInput : MonoBehaviour {
 	#region Subscription/Unsubscription
 	void SubscribeEvent()
 	{
+		EasyTouch.On_SwipeStart += On_SwipeStart; EasyTouch.On_Swipe += On_Swipe; EasyTouch.On_SwipeEnd += On_SwipeEnd;
 	}
 	
 	void UnsubscribeEvent()
 	{
+		EasyTouch.On_SwipeStart -= On_SwipeStart; EasyTouch.On_Swipe -= On_Swipe; EasyTouch.On_SwipeEnd -= On_SwipeEnd;
 	}
 	#endregion
 	

@@ -93,7 +93,7 @@ public class WeaponManager : MonoBehaviour
     public void SetPlayerWeapon(string gameMode = "")
     {
         PlayerProfile       _playerProfile = GlobalManager.Instance.profile;
-        GlobalResources     _globalResources = GlobalManager.Instance.resources;
+        GameResources       _globalResources = GlobalManager.Instance.resources;
 
         int                 primaryWeapon = -1;
         int                 secondaryWeapon = -1;

@@ -135,6 +135,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         char Unprotected
         {
+            get { CheckFakeChange(GetKey()); return (char)(mValue ^ GetKey()); }
             set
             {
                 mFake = value;

@@ -261,6 +261,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         decimal Unprotected
         {
+            get { CheckFakeChange(GetKey()); return CalcDecimal(mValue, GetKey()); }
             set
             {
                 mFake = value;

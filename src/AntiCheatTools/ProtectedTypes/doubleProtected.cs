@@ -131,6 +131,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         double Unprotected
         {
+            get { CheckFakeChange(GetKey()); return CalcDouble(mValue, GetKey()); }
             set
             {
                 mFake = value;

@@ -18,6 +18,7 @@ namespace I2.Loc
 			// becomes 0.
 			if (curLang < 0) curLang = 0;
 			else curLang = ++curLang % languages.Count;
+			LocalizationManager.CurrentLanguage = languages[curLang];
 
 			// Reschedules itself, so this runs every three seconds while the object exists.
 			Invoke("test", 3);

@@ -1,0 +1,6 @@
+public enum eEventType
+{
+    STATISTICS_LOADED,
+    PLAYER_DEAD,
+    PLAYER_HIT
+}

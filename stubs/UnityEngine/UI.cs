@@ -1,0 +1,50 @@
+// Stand-in for Unity's engine (UnityEngine): UI and event system bases (UnityEngine.UI, UnityEngine.EventSystems) and UnityEngine.SceneManagement.
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+    public class EventSystem : UIBehaviour
+    {
+    }
+
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.EventSystems;
+
+    public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        [field: SerializeField] public bool interactable { get; set; } = true;
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
+    }
+
+    public class Button : Selectable
+    {
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager
+    {
+        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
+    }
+}

@@ -17,9 +17,9 @@ public static partial class Scenes
     /// <summary>Animation clips that WeaponAnimation plays (its default clip names).</summary>
     public static readonly string[] WeaponClips = { "Idle", "Reload", "Fire", "TakeIn", "TakeOut" };
 
-    /// <summary>Spawn point positions of team A and team B: every point is more than 30 units from the others.</summary>
-    public static readonly Vector3[] TeamASpawns = { new Vector3(0, 0, 0), new Vector3(40, 0, 0), new Vector3(80, 0, 0) };
-    public static readonly Vector3[] TeamBSpawns = { new Vector3(0, 0, 120), new Vector3(40, 0, 120), new Vector3(80, 0, 120) };
+    /// <summary>Spawn points of team A (facing +z) and team B (facing -z): every point is more than 30 units from the others.</summary>
+    public static readonly Vector3[] TeamASpawns = { new Vector3(0, 0, 0), new Vector3(40, 0, 0), new Vector3(80, 0, 0), new Vector3(120, 0, 0), new Vector3(160, 0, 0) };
+    public static readonly Vector3[] TeamBSpawns = { new Vector3(0, 0, 120), new Vector3(40, 0, 120), new Vector3(80, 0, 120), new Vector3(120, 0, 120), new Vector3(160, 0, 120) };
 
     /// <summary>The map scene named mapName, online when GlobalManager.OnlineGame.</summary>
     public static void BuildMap(string mapName)
@@ -32,7 +32,7 @@ public static partial class Scenes
         GameObject roomCamera = Obj("RoomCamera");
         roomCamera.AddComponent<Camera>();
         roomCamera.tag = "MainCamera";
-        roomCamera.transform.position = new Vector3(40, 30, -40);
+        roomCamera.transform.position = new Vector3(80, 30, -60);
 
         // spawn points
         GameObject spawns = Obj("SpawnPoints");
@@ -48,6 +48,7 @@ public static partial class Scenes
         {
             GameObject point = Obj("SpawnB" + (i + 1), spawns);
             point.transform.position = TeamBSpawns[i];
+            point.transform.rotation = Quaternion.Euler(0, 180, 0);
             teamB.Add(point.transform);
         }
 

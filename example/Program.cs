@@ -211,7 +211,8 @@ public static class Program
             if (match)
                 return go;
         }
-        return null;
+        // objects without a script (GameObject.Find takes the same "Parent/Child" path)
+        return GameObject.Find(path.Trim('/'));
     }
 
     /// <summary>Active objects that carry a script, in creation order.</summary>
@@ -395,7 +396,10 @@ public static class Program
     {
         GlobalManager global = GlobalManager.Instance;
         bool online = global != null && global.OnlineGame;
-        Console.WriteLine("== " + Engine.LoadedScene + " (" + (online ? "online" : "offline") + ", mode " + GameManager.gameMode + ") ==");
+        string mode = GameManager.gameMode;
+        if (online && PhotonNetwork.room != null)
+            mode = PhotonNetwork.room.customProperties["GameMode"] as string;
+        Console.WriteLine("== " + Engine.LoadedScene + " (" + (online ? "online" : "offline") + ", mode " + mode + ") ==");
 
         List<string> buttons = new List<string>();
         foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())

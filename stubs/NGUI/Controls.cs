@@ -9,8 +9,11 @@ public class UISlider : MonoBehaviour
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] float mValue = 1f;
+    bool mStarted;
 
-    // 0..1; a change runs onChange with UISlider.current set.
+    void Start() { mStarted = true; }
+
+    // 0..1; a change runs onChange with UISlider.current set, once the slider has started and is active.
     public float value
     {
         get { return mValue; }
@@ -20,7 +23,8 @@ public class UISlider : MonoBehaviour
             if (clamped == mValue)
                 return;
             mValue = clamped;
-            EventDelegate.Notify(ref current, this, onChange);
+            if (mStarted && gameObject.activeInHierarchy)
+                EventDelegate.Notify(ref current, this, onChange);
         }
     }
 }

@@ -1,15 +1,21 @@
 // Stand-in for the NGUI plug-in: EventDelegate, the callback lists that NGUI widgets run on a change or a click.
 using System.Collections.Generic;
 
+// Kept as NGUI serializes it, target component and method name, so a copied button calls its (remapped) target.
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
-    readonly Callback mCallback;
+    [UnityEngine.SerializeField] UnityEngine.MonoBehaviour mTarget;
+    [UnityEngine.SerializeField] string mMethodName;
+    Callback mCallback;
 
     public EventDelegate(Callback call)
     {
         mCallback = call;
+        mTarget = call == null ? null : call.Target as UnityEngine.MonoBehaviour;
+        mMethodName = call == null ? null : call.Method.Name;
     }
 
     // A callback whose target component or object was destroyed is skipped, as NGUI skips invalid delegates.
@@ -17,6 +23,8 @@ public class EventDelegate
     {
         get
         {
+            if (mCallback == null && mTarget != null)
+                mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
             if (mCallback == null)
                 return false;
             UnityEngine.Object target = mCallback.Target as UnityEngine.Object;

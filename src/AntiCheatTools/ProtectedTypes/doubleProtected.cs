@@ -112,7 +112,7 @@ namespace AntiCheatTools.ProtectedTypes
 
         void CheckFakeChange(double key)
         {
-            if (mFake != CalcDouble(mValue, key))
+            if (!mFake.Equals(CalcDouble(mValue, key)))
             {
                 if (CheatDetector.IsDetectingMemoryModifcation)
                     CheatDetector.DetectMemoryModification(GetType());

@@ -227,7 +227,7 @@ public class WeaponManager : MonoBehaviour
             }
             else if ((SelectedWeapon.GunType == WeaponScript.gunType.SHOTGUN) &&
                 (SelectedWeapon.ShotGun.bulletsLeft == 0) &&
-                (SelectedWeapon.machineGun.clips > 0))
+                (SelectedWeapon.ShotGun.clips > 0))
             {
                 _can_continue = false;
             }
@@ -314,7 +314,7 @@ public class WeaponManager : MonoBehaviour
                     }
                     else if ((SelectedWeapon.GunType == WeaponScript.gunType.SHOTGUN) &&
                         (SelectedWeapon.ShotGun.bulletsLeft == 0) &&
-                        (SelectedWeapon.machineGun.clips > 0))
+                        (SelectedWeapon.ShotGun.clips > 0))
                     {
                         _can_continue = false;
                     }
@@ -355,7 +355,7 @@ public class WeaponManager : MonoBehaviour
                     }
                     else if ((SelectedWeapon.GunType == WeaponScript.gunType.SHOTGUN) &&
                         (SelectedWeapon.ShotGun.bulletsLeft == 0) &&
-                        (SelectedWeapon.machineGun.clips > 0))
+                        (SelectedWeapon.ShotGun.clips > 0))
                     {
                         _can_continue = false;
                     }

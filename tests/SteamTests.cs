@@ -96,10 +96,13 @@ public class SteamTests : GameTest
 
         GlobalManager.Instance.OnKill();
         profile.Cash = 300;
+        profile.weapons[2].upgrade = 1;
         GlobalManager.Instance.SaveData();
         Assert.Equal(1, SteamUserStats.LeaderboardScore("Kills"));
         Assert.Equal(1, Stat("stat_kills"));
         Assert.Equal(300, Stat("stat_cash"));
+        Assert.Equal(1 + 6 + 36, Stat("stat_weap"));               // one base-6 digit per weapon's upgrade
+        Assert.Equal(0, Stat("stat_armor"));                       // armour unchanged: not sent
     }
 
     static void PostStats(ulong game)

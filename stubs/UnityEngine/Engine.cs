@@ -279,7 +279,8 @@ namespace UnityEngine
                 return;
             }
             foreach (GameObject g in objects.ToList())
-                if (g.transform.parentT == null && !g.destroyed && !g.assetFlag && !g.dontDestroy) DestroyNow(g);
+                if (g.transform.parentT == null && !g.destroyed && !g.assetFlag && !g.dontDestroy
+                    && (g.hideFlags & HideFlags.DontSave) != HideFlags.DontSave) DestroyNow(g); // DontSave objects outlive scene loads
             LoadedScene = name;
             building++;
             try { build(); }

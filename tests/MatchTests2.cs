@@ -1,0 +1,589 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Match jobs 5-9 of issue 7: weapons in hand, pickups, touch controls, ladders, room flags and factions.
+/// Every test gets into a match as the program does; physics is not simulated, so the tests send the
+/// trigger messages the physics engine would.
+/// </summary>
+public class MatchTests2 : GameTest
+{
+    public MatchTests2()
+    {
+        EasyTouch.SetTouchCount(0);
+    }
+
+    /// <summary>The campaign's team deathmatch on Factory, joined for team 1; returns the local player.</summary>
+    static GameObject JoinMatch()
+    {
+        if (NGUIMainMenu.Instance == null)
+            StartMenu();
+        Click("MainPanel/PlayCampaignButton");
+        Click("MissionsPanel/PlayButton");
+        LoadAndJoin("Factory");
+        return GameManager.Instance.myPlayer.shooter;
+    }
+
+    /// <summary>An online room created from the menu (toggles named are switched on), joined for team 1.</summary>
+    static GameObject JoinOnlineMatch(params string[] createToggles)
+    {
+        StartMenu();
+        Click("MainPanel/PlayOnlineButton");
+        Click("OnlinePanel/CreateButton");
+        foreach (string toggle in createToggles)
+            Find("CreatePanel/" + toggle).GetComponent<UIToggle>().value = true;
+        Click("CreatePanel/StartButton");
+        LoadAndJoin((string)PhotonNetwork.room.customProperties["MapName"]);
+        return GlobalManager.Instance.MyPlayerInstance;
+    }
+
+    static void LoadAndJoin(string map)
+    {
+        for (int i = 0; i < 600 && Engine.LoadedScene != map; i++)
+            Engine.Step();
+        Assert.Equal(map, Engine.LoadedScene);
+        Settle(10);
+        Click("RoomMenu/JoinTeam1Button");
+    }
+
+    static WeaponManager Weapons(GameObject shooter)
+    {
+        return shooter.GetComponentInChildren<WeaponManager>();
+    }
+
+    static string Active(WeaponManager manager)
+    {
+        return string.Join(",", manager.allWeapons.Where(w => w.gameObject.activeSelf).Select(w => w.name));
+    }
+
+    static WeaponScript Weapon(WeaponManager manager, string name)
+    {
+        return manager.allWeapons.First(w => w.name == name);
+    }
+
+    /// <summary>The physics engine's trigger message, to both objects.</summary>
+    static void Trigger(string message, GameObject a, GameObject b)
+    {
+        a.SendMessage(message, b.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+        b.SendMessage(message, a.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>The player's own manager drops a weapon as a pickup (as a death does); returns it.</summary>
+    static GameObject DropPickup(WeaponManager manager, string weaponName)
+    {
+        manager.DropWeapon(weaponName);
+        Engine.Step();
+        return GameObject.Find(weaponName + "Pickup(Clone)");
+    }
+
+    static void NoExceptions()
+    {
+        Assert.DoesNotContain(Debug.Messages, m => m.StartsWith("Exception:"));
+    }
+
+    // ---- job 5: weapons in hand
+
+    [Fact]
+    public void NumberKeySwitchesWeaponAfterSwitchTimeWithTakeOutAndIn()
+    {
+        WeaponManager manager = Weapons(JoinMatch());
+        WeaponScript smg = Weapon(manager, "Smg");
+        WeaponScript pistol = Weapon(manager, "Pistol");
+        Assert.Equal("Smg", Active(manager));
+
+        Input.PressKey("2");
+        Engine.Run(15);
+        Assert.Equal("Smg", Active(manager));
+        Assert.True(smg.GetComponent<Animation>().IsPlaying("TakeOut"));
+        Assert.Equal(new Vector3(0, -0.14f, -0.14f), smg.transform.localPosition);
+
+        Engine.Run(11);
+        Assert.Equal("Pistol", Active(manager));
+        Assert.True(pistol.GetComponent<Animation>().IsPlaying("TakeIn"));
+        Assert.True(pistol.transform.localPosition.y < 0);
+        Engine.Run(15);
+        Assert.Equal(Vector3.zero, pistol.transform.localPosition);
+        Assert.Equal("Pistol", PlayerPrefs.GetString("lastSelectedWeapon"));
+        Assert.Equal("PistolIcon", Find("TouchControls/ReloadButton").GetComponent<EasyButton>().NormalTexture.name);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void WheelAndChangeButtonsCycleAndWrapAround()
+    {
+        WeaponManager manager = Weapons(JoinMatch());
+        Input.SetAxis("Mouse ScrollWheel", -1);
+        Engine.Step();
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Engine.Run(30);
+        Assert.Equal("Pistol", Active(manager));
+
+        Input.SetAxis("Mouse ScrollWheel", 1);
+        Engine.Step();
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Engine.Run(30);
+        Assert.Equal("Smg", Active(manager));
+
+        EasyButton.HostPress("ChangeButton");
+        Engine.Run(30);
+        EasyButton.HostRelease("ChangeButton");
+        Assert.Equal("Pistol", Active(manager));
+        EasyButton.HostPress("ChangeLeftButton");
+        Engine.Run(30);
+        EasyButton.HostRelease("ChangeLeftButton");
+        Assert.Equal("Smg", Active(manager));
+        Assert.Equal("Smg", PlayerPrefs.GetString("lastSelectedWeapon"));
+    }
+
+    [Fact]
+    public void SwitchIsRefusedWhileSwitchingAndWhileTheMagazineIsEmptyWithSpareAmmo()
+    {
+        GameObject player = JoinMatch();
+        WeaponManager manager = Weapons(player);
+
+        // a key past the list and a second key while the first switch runs are ignored
+        Input.PressKey("5");
+        Engine.Run(30);
+        Assert.Equal(0, manager.index);
+        Input.PressKey("2");
+        Engine.Step();
+        Input.PressKey("1");
+        Engine.Run(30);
+        Assert.Equal("Pistol", Active(manager));
+
+        // machine gun: empty with spare ammo stays, empty without goes
+        Input.PressKey("1");
+        Engine.Run(30);
+        WeaponScript smg = Weapon(manager, "Smg");
+        smg.machineGun.bulletsLeft = 0;
+        Input.PressKey("2");
+        Engine.Run(30);
+        Assert.Equal("Smg", Active(manager));
+        smg.machineGun.clips = 0;
+        Input.PressKey("2");
+        Engine.Run(30);
+        Assert.Equal("Pistol", Active(manager));
+
+        // shotgun (picked up): its own spare ammo decides, not the machine gun's
+        GameObject pickup = DropPickup(manager, "Shotgun");
+        Trigger("OnTriggerStay", player, pickup);
+        Input.PressButton("Pickup");
+        Engine.Run(2);
+        WeaponScript shotgun = Weapon(manager, "Shotgun");
+        Assert.Equal("Shotgun", Active(manager));
+        shotgun.ShotGun.bulletsLeft = 0;
+        Input.PressKey("1");
+        Engine.Run(30);
+        Assert.Equal("Shotgun", Active(manager));
+        shotgun.ShotGun.clips = 0;
+        foreach (float wheel in new[] { 0f, 1f, -1f })
+        {
+            // without spare ammo a key, the wheel up and the wheel down all let go of it
+            Input.PressKey("3");
+            Engine.Run(30);
+            if (wheel == 0)
+                Input.PressKey("1");
+            Input.SetAxis("Mouse ScrollWheel", wheel);
+            Engine.Step();
+            Input.SetAxis("Mouse ScrollWheel", 0);
+            Engine.Run(30);
+            Assert.Equal(wheel < 0 ? "Pistol" : "Smg", Active(manager));
+        }
+        NoExceptions();
+    }
+
+    [Fact]
+    public void BotsTakeSetWeaponAndDamageFactorMessages()
+    {
+        JoinMatch();
+        foreach (GameManager.Player bot in GameManager.Instance.players.Skip(1))
+        {
+            WeaponManager manager = Weapons(bot.shooter);
+            string held = Active(manager);
+            Assert.Contains(held, GameManager.weapons);
+            float factor = Weapon(manager, held).DamageFactor;
+            Assert.InRange(factor, 0.21f, 0.3f);
+            Assert.All(manager.allWeapons.Where(w => w.name != held), w => Assert.Equal(1f, w.DamageFactor));
+        }
+
+        // a re-armed bot holds only the new weapon; an unknown name falls back to the first
+        GameObject shooter = GameManager.Instance.players[1].shooter;
+        WeaponManager botWeapons = Weapons(shooter);
+        shooter.BroadcastMessage("SetWeapon", "Sniper");
+        shooter.BroadcastMessage("SetWeaponDamageFactor", 0.25f);
+        Assert.Equal("Sniper", Active(botWeapons));
+        Assert.Equal(0.25f, Weapon(botWeapons, "Sniper").DamageFactor);
+        shooter.BroadcastMessage("SetWeapon", "NoSuchGun");
+        Engine.Step();
+        Assert.Equal("Pistol", Active(botWeapons));
+        Assert.Same(Weapon(botWeapons, "Pistol"), botWeapons.SelectedWeapon);
+        NoExceptions();
+    }
+
+    // ---- job 6: pickups
+
+    [Fact]
+    public void StandingInAPickupTakesAmmoAndShowsTheMessageUntilItTimesOut()
+    {
+        GameObject player = JoinMatch();
+        WeaponManager manager = Weapons(player);
+        WeaponScript pistol = Weapon(manager, "Pistol");
+        int clips = pistol.machineGun.clips;
+        GameObject pickup = DropPickup(manager, "Pistol");
+
+        Trigger("OnTriggerStay", player, pickup);
+        Engine.Step();
+        Assert.Equal(clips + pistol.machineGun.bulletsPerClip, pistol.machineGun.clips);
+        Assert.True(pickup == null);
+        Assert.Equal("Picked ammo for | " + pistol.weaponName, Label("HUD/ActionsInfoLabel"));
+        Engine.Run(240);
+        Assert.Equal("Picked ammo for | " + pistol.weaponName, Label("HUD/ActionsInfoLabel"));
+        Engine.Run(20);
+        Assert.Equal("", Label("HUD/ActionsInfoLabel"));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void PickupButtonTakesANewWeapon()
+    {
+        GameObject player = JoinMatch();
+        WeaponManager manager = Weapons(player);
+        GameObject pickup = DropPickup(manager, "Shotgun");
+        string alias = GlobalDefines.GetWeaponAlias("Shotgun");
+
+        Trigger("OnTriggerStay", player, pickup);
+        Engine.Step();
+        Assert.Equal("Press <F> to pick  |  " + alias, Label("HUD/LowerInfoLabel"));
+        Input.PressButton("Pickup");
+        Engine.Step();
+        Assert.Equal("Shotgun", Active(manager));
+        Assert.Contains(Weapon(manager, "Shotgun"), manager.GetAvailableWeapons());
+        Assert.True(pickup == null);
+        Assert.Equal("Picked | " + Weapon(manager, "Shotgun").weaponName, Label("HUD/ActionsInfoLabel"));
+        Assert.Equal("", Label("HUD/LowerInfoLabel"));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void PickupRulesAmmoLimitLeavingCrouchingAndSwitching()
+    {
+        GameObject player = JoinMatch();
+        WeaponManager manager = Weapons(player);
+
+        // full: the pistol's limit is ten magazines
+        WeaponScript pistol = Weapon(manager, "Pistol");
+        pistol.machineGun.clips = pistol.machineGun.bulletsPerClip * 10;
+        GameObject pistolPickup = DropPickup(manager, "Pistol");
+        Trigger("OnTriggerStay", player, pistolPickup);
+        Engine.Step();
+        Assert.Equal(pistol.machineGun.bulletsPerClip * 10, pistol.machineGun.clips);
+        Assert.True(pistolPickup != null);
+        Trigger("OnTriggerExit", player, pistolPickup);
+
+        // leaving the trigger, or the controller's height changing, forgets the pickup
+        GameObject shotgunPickup = DropPickup(manager, "Shotgun");
+        Trigger("OnTriggerStay", player, shotgunPickup);
+        Trigger("OnTriggerExit", player, shotgunPickup);
+        Input.PressButton("Pickup");
+        Engine.Step();
+        Assert.Equal("", Label("HUD/LowerInfoLabel"));
+        Assert.Equal("Smg", Active(manager));
+        Trigger("OnTriggerStay", player, shotgunPickup);
+        player.GetComponent<CharacterController>().height = 1;
+        Input.PressButton("Pickup");
+        Engine.Step();
+        Assert.Equal("Smg", Active(manager));
+
+        // no prompt and no pick while a switch runs
+        Trigger("OnTriggerStay", player, shotgunPickup);
+        Input.PressKey("2");
+        Engine.Step();
+        Engine.Step();
+        Assert.Equal("", Label("HUD/LowerInfoLabel"));
+        Input.PressButton("Pickup");
+        Engine.Step();
+        Assert.True(shotgunPickup != null);
+        Assert.DoesNotContain(Weapon(manager, "Shotgun"), manager.GetAvailableWeapons());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void DroppedPickupRemovesItselfAfterSixtySeconds()
+    {
+        GameObject pickup = DropPickup(Weapons(JoinMatch()), "Pistol");
+        Assert.NotNull(pickup.GetComponent<WPickupController>());
+        Engine.Run(2990);
+        Assert.True(pickup != null);
+        Engine.Run(20);
+        Assert.True(pickup == null);
+    }
+
+    [Fact]
+    public void OnlineDroppedPickupRemovesItselfThroughItsRpc()
+    {
+        WeaponManager manager = Weapons(JoinOnlineMatch());
+        manager.DropWeapon("Pistol");
+        Engine.Step();
+        List<WPickupNetworkController> pickups = Object.FindObjectsOfType<WPickupNetworkController>().ToList();
+        Assert.NotEmpty(pickups);
+        Engine.Run(2990);
+        Assert.All(pickups, p => Assert.True(p != null));
+        Engine.Run(20);
+        Assert.All(pickups, p => Assert.True(p == null));
+        NoExceptions();
+    }
+
+    // ---- job 7: touch controls
+
+    [Fact]
+    public void TouchButtonsGiveHeldAndOneShotStatesFromEasyButtonEvents()
+    {
+        JoinMatch();
+        GameInput.SetCrouchStandButtons(true, true);
+        Assert.Null(GameObject.Find("StandupButton"));
+        CrouchButton crouch = Find("TouchControls/CrouchButton").GetComponent<CrouchButton>();
+        GameInput.SetCrouchStandButtons(true, false);
+        Assert.Null(GameObject.Find("CrouchButton"));
+        StandupButton standup = Find("TouchControls/StandupButton").GetComponent<StandupButton>();
+        GameInput.SetCrouchStandButtons(true, true);
+        ActivateButton activate = Find("TouchControls/ActivateButton").GetComponent<ActivateButton>();
+        ReloadButton reload = Find("TouchControls/ReloadButton").GetComponent<ReloadButton>();
+        ChangeButton change = Find("TouchControls/ChangeButton").GetComponent<ChangeButton>();
+        ChangeLeftButton changeLeft = Find("TouchControls/ChangeLeftButton").GetComponent<ChangeLeftButton>();
+        var held = new (string name, System.Func<bool> pressed, System.Func<bool> down)[]
+        {
+            ("ActivateButton", activate.GetPressed, activate.GetDown), ("ReloadButton", reload.GetPressed, reload.GetDown),
+            ("ChangeButton", change.GetPressed, change.GetDown), ("ChangeLeftButton", changeLeft.GetPressed, changeLeft.GetDown),
+            ("CrouchButton", crouch.GetPressed, crouch.GetDown),
+        };
+        foreach (var button in held)
+        {
+            EasyButton.HostPress(button.name);
+            Assert.True(button.pressed() && button.down() && button.down(), button.name);
+            Engine.Step();
+            Assert.True(button.pressed() && !button.down(), button.name);
+            EasyButton.HostRelease(button.name);
+            Assert.False(button.pressed(), button.name);
+            EasyButton.HostPress(button.name);
+            EasyTouch.SetTouchCount(0);
+            Engine.Step();
+            Assert.False(button.pressed() || button.down(), button.name);
+        }
+        // the hidden stand-up button hears nothing
+        EasyButton.HostPress("StandupButton");
+        Assert.False(standup.GetPressed());
+
+        // jump and aim latch a tap until it is read; lifting every finger drops it
+        JumpButton jump = Find("TouchControls/JumpButton").GetComponent<JumpButton>();
+        AimButton aim = Find("TouchControls/AimButton").GetComponent<AimButton>();
+        EasyButton.HostPress("JumpButton");
+        Assert.False(aim.GetPressed());
+        Assert.True(jump.GetPressed());
+        Assert.False(jump.GetPressed());
+        EasyButton.HostPress("AimButton");
+        EasyTouch.SetTouchCount(0);
+        Engine.Step();
+        Assert.False(aim.GetPressed());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void OptionsSetSensitivityInvertYAndTheJoystickSide()
+    {
+        StartMenu();
+        Click("UpBar/SettingsButton");
+        Find("OptionsPanel/SensitivitySlider").GetComponent<UISlider>().value = 0;
+        Find("OptionsPanel/InvertYAxisToggle").GetComponent<UIToggle>().value = true;
+        Find("OptionsPanel/JoystickRightToggle").GetComponent<UIToggle>().value = true;
+        Click("UpBar/BackButton");
+        JoinMatch();
+
+        Assert.Equal(0.01f, GameInput.Instance.rotateSensitivity);
+        Input.SetAxis("Mouse X", 1);
+        Input.SetAxis("Mouse Y", 1);
+        Assert.Equal(0.025f, GameInput.GetRotateAxisX(), 4);
+        Assert.Equal(-0.025f, GameInput.GetRotateAxisY(), 4);
+
+        EasyJoystick joystick = Find("TouchControls/MoveJoystick").GetComponent<EasyJoystick>();
+        Assert.Equal(EasyJoystick.JoystickAnchor.LowerRight, joystick.JoyAnchor);
+        Assert.Equal(new Vector2(-25, -20), joystick.JoystickPositionOffset);
+        EasyButton aim = Find("TouchControls/AimButton").GetComponent<EasyButton>();
+        Assert.Equal(EasyButton.ButtonAnchor.LowerLeft, aim.Anchor);
+        Assert.Equal(new Vector2(40, -210), aim.Offset);
+        GameInput.SetCrouchStandButtons(true, true);
+        Assert.Equal(new Vector2(-240, -10), Find("TouchControls/CrouchButton").GetComponent<EasyButton>().Offset);
+    }
+
+    [Fact]
+    public void SwipesOutsideTheJoystickMarkGameInputSwiping()
+    {
+        JoinMatch();
+        EasyJoystick joystick = Find("TouchControls/MoveJoystick").GetComponent<EasyJoystick>();
+        Assert.Equal(EasyJoystick.JoystickAnchor.LowerLeft, joystick.JoyAnchor);
+        Assert.Equal(new Vector2(25, -20), joystick.JoystickPositionOffset);
+
+        Gesture swipe = new Gesture { fingerIndex = 0, position = new Vector2(900, 400), deltaPosition = new Vector2(5, 0) };
+        EasyTouch.FeedSwipeStart(swipe);
+        EasyTouch.FeedSwipe(swipe);
+        Assert.True(GameInput.GetIsSwiping());
+        EasyTouch.FeedSwipeEnd(new Gesture { fingerIndex = 1 });
+        Assert.True(GameInput.GetIsSwiping());
+        EasyTouch.FeedSwipeEnd(swipe);
+        Assert.False(GameInput.GetIsSwiping());
+
+        // on the move joystick, while swiping is off, or with the controls disabled: no swipe
+        EasyTouch.FeedSwipeStart(new Gesture { fingerIndex = 0, position = new Vector2(125, 120) });
+        Assert.False(GameInput.GetIsSwiping());
+        GameInput.SetCanSwipe(false);
+        EasyTouch.FeedSwipeStart(swipe);
+        Assert.False(GameInput.GetIsSwiping());
+        GameInput.SetCanSwipe(true);
+        GameInput.Instance.enabled = false;
+        EasyTouch.FeedSwipeStart(swipe);
+        Assert.False(GameInput.GetIsSwiping());
+        GameInput.Instance.enabled = true;
+        EasyTouch.FeedSwipeStart(swipe);
+        Assert.True(GameInput.GetIsSwiping());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void RunFlagAndShowHideSetters()
+    {
+        JoinMatch();
+        Input.SetAxis("Vertical", 1);
+        Engine.Step();
+        Assert.True(GameInput.GetRunInput());
+        Input.SetAxis("Vertical", 0.5f);
+        Engine.Step();
+        Assert.False(GameInput.GetRunInput());
+
+        GameInput.SetJumpButtonEnable(false);
+        GameInput.SetChangeLeftButtonEnable(false);
+        GameInput.SetMoveJoystickEnable(false);
+        foreach (string hidden in new[] { "JumpButton", "ChangeLeftButton", "WeapBackgroundTexture", "MoveJoystick", "CrouchButton", "StandupButton" })
+            Assert.Null(GameObject.Find(hidden));
+        GameInput.SetJumpButtonEnable(true);
+        GameInput.SetChangeLeftButtonEnable(true);
+        GameInput.SetCrouchStandButtons(true, false);
+        foreach (string shown in new[] { "JumpButton", "ChangeLeftButton", "WeapBackgroundTexture", "StandupButton" })
+            Find("TouchControls/" + shown);
+        GameInput.SetCrouchStandButtons(false, false);
+        Assert.Null(GameObject.Find("StandupButton"));
+        Assert.Null(GameObject.Find("CrouchButton"));
+    }
+
+    // ---- job 8: ladders
+
+    [Fact]
+    public void LadderLatchesThePlayerAndVerticalInputClimbs()
+    {
+        GameObject player = JoinMatch();
+        FPScontroller controller = player.GetComponent<FPScontroller>();
+        Trigger("OnTriggerEnter", player, Find("Ladder"));
+        Assert.True(controller.onLadder);
+        float y = player.transform.position.y;
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(50);
+        Assert.Equal(y + 6, player.transform.position.y, 3);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void LadderClimbsDownLookingDownAndLetsGoOnJumpOrLeaving()
+    {
+        GameObject player = JoinMatch();
+        GameObject ladder = Find("Ladder");
+        FPScontroller controller = player.GetComponent<FPScontroller>();
+
+        // a bot touching the ladder is no player: nothing latches
+        Trigger("OnTriggerEnter", GameManager.Instance.players[1].shooter, ladder);
+        Assert.False(controller.onLadder);
+
+        Trigger("OnTriggerEnter", player, ladder);
+        player.transform.Find("PlayerCamera").localRotation = Quaternion.Euler(60, 0, 0);
+        float y = player.transform.position.y;
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(25);
+        Assert.Equal(y - 3, player.transform.position.y, 3);
+
+        Input.SetButton("Jump", true);
+        Engine.Step();
+        Input.SetButton("Jump", false);
+        Assert.False(controller.onLadder);
+        Assert.Equal(-1f, controller.velocity.y, 3);
+        y = player.transform.position.y;
+        Engine.Run(10);
+        Assert.Equal(y, player.transform.position.y);
+
+        // leaving another ladder keeps the latch; leaving this one lets go
+        GameObject other = new GameObject("OtherLadder");
+        other.tag = "Ladder";
+        other.AddComponent<BoxCollider>();
+        Trigger("OnTriggerExit", player, ladder);
+        Trigger("OnTriggerEnter", player, ladder);
+        Trigger("OnTriggerExit", player, other);
+        Assert.True(controller.onLadder);
+        Trigger("OnTriggerExit", player, ladder);
+        Assert.False(controller.onLadder);
+        Engine.Run(10);
+        Assert.Equal(y, player.transform.position.y);
+        NoExceptions();
+    }
+
+    // ---- job 9: room flags and factions
+
+    [Fact]
+    public void DoubleFlagsReachGameUtilsFromTheOnlineRoom()
+    {
+        GameObject player = JoinOnlineMatch("DoubleSpeedToggle", "DoubleArmorToggle");
+        Assert.True(GameUtils.GetDoubleSpeed());
+        Assert.True(GameUtils.GetDoubleArmor());
+        Assert.False(GameUtils.GetDoubleJumpForce());
+
+        Engine.Step();
+        Assert.Equal("Team A", FactionManager.GetObjectFaction(player));
+        Assert.Equal("Team A", Weapons(player).SelectedWeapon.shooterFaction);
+        for (int i = 0; i < 20; i++)
+            Assert.True(Vector3.Distance(GameUtils.GetFreeSpawnPoint(RoomMultiplayerMenu.Instance.team_1.spawnPoints).position, player.transform.position) > 20);
+    }
+
+    [Fact]
+    public void OfflineRoomFlagsAreOffAndNoRoomMeansOn()
+    {
+        StartMenu();
+        Assert.True(GameUtils.GetDoubleSpeed() && GameUtils.GetDoubleArmor() && GameUtils.GetDoubleJumpForce());
+        JoinMatch();
+        Assert.False(GameUtils.GetDoubleSpeed() || GameUtils.GetDoubleArmor() || GameUtils.GetDoubleJumpForce());
+    }
+
+    [Fact]
+    public void SpawnPointAndHitRulesGoThroughFactions()
+    {
+        GameObject player = JoinMatch();
+        Engine.Step();
+        List<GameManager.Player> players = GameManager.Instance.players;
+        GameObject mate = players.First(p => p.shooter != player && p.teamName == "Team A").shooter;
+        GameObject enemy = players.First(p => p.teamName == "Team B").shooter;
+        string faction = Weapons(player).SelectedWeapon.shooterFaction;
+        Assert.Equal("Team A", faction);
+        Assert.Equal("Team B", Weapons(enemy).SelectedWeapon.shooterFaction);
+        Assert.False(GameUtils.CheckCanHit(faction, FactionManager.GetObjectFaction(mate)));
+        Assert.True(GameUtils.CheckCanHit(faction, FactionManager.GetObjectFaction(enemy)));
+        Assert.Equal("", FactionManager.GetObjectFaction(Find("Ladder")));
+        Assert.True(GameUtils.CheckCanHit("Player", "Player") && GameUtils.CheckCanHit("", ""));
+
+        // free points keep 20 units from every shooter; with every point taken any point serves
+        List<Transform> points = RoomSingleplayerMenu.Instance.allSpawnPoints;
+        List<Vector3> shooters = players.Select(p => p.shooter.transform.position).ToList();
+        for (int i = 0; i < 20; i++)
+        {
+            Vector3 free = GameUtils.GetFreeSpawnPoint(points).position;
+            Assert.All(shooters, s => Assert.True(Vector3.Distance(free, s) > 20));
+        }
+        List<Transform> taken = points.Where(t => shooters.Any(s => Vector3.Distance(t.position, s) < 1)).ToList();
+        Assert.Contains(GameUtils.GetFreeSpawnPoint(taken), taken);
+    }
+}

@@ -25,6 +25,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        // The menu paused the network's messages while the map loaded; the loaded room takes them again.
+        PhotonNetwork.isMessageQueueRunning = true;
 
         team_1.teamName = "Team A";
         team_2.teamName = "Team B";

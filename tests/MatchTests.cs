@@ -28,10 +28,13 @@ public class MatchTests : GameTest
         base.Dispose();
     }
 
-    /// <summary>Campaign menu, a real click on button, frames until the map is loaded.</summary>
-    static GameManager Play(string button)
+    /// <summary>Campaign menu (of a second run when again), a real click on button, frames until the map is loaded.</summary>
+    static GameManager Play(string button, bool again = false)
     {
-        StartMenu();
+        if (again)
+            Restart();
+        else
+            StartMenu();
         Click("MainPanel/PlayCampaignButton");
         Click(button);
         for (int i = 0; i < 600 && Engine.LoadedScene != GameManager.mapName; i++)
@@ -59,9 +62,9 @@ public class MatchTests : GameTest
         return wm.GetAvailableWeapons()[wm.index].name;
     }
 
-    static void Hit(GameObject victim, float damage, string shooter, string hitBox = "Body")
+    static void Hit(GameObject victim, float damage, string shooter)
     {
-        victim.GetComponent<PlayerDamage>().TotalDamage(damage, shooter, "Smg", hitBox, victim.transform.position);
+        victim.GetComponent<PlayerDamage>().TotalDamage(damage, shooter, "Smg", "Body", victim.transform.position);
     }
 
     static bool Achieved(string key)
@@ -126,14 +129,9 @@ public class MatchTests : GameTest
 
         // progress 100: hp and damage are capped at 150 and 0.3
         PlayerPrefs.SetInt("MissionProgressOne", 100);
-        Restart();
-        Click("MainPanel/PlayCampaignButton");
-        Click("Mission1/PlayButton");
-        for (int i = 0; i < 600 && Engine.LoadedScene != GameManager.mapName; i++)
-            Engine.Step();
-        Engine.Run(5);
-        gm = GameManager.Instance;
+        gm = Play("Mission1/PlayButton", true);
         Assert.Equal(8, gm.players.Count);
+        Assert.Equal(7, gm.players.Skip(1).Select(b => b.name).Distinct().Count());
         foreach (GameManager.Player bot in gm.players.Skip(1))
         {
             Assert.Equal(150f, bot.shooter.GetComponent<PlayerDamage>().currentHp);
@@ -159,7 +157,7 @@ public class MatchTests : GameTest
 
         // none is 30 away; 160 is within 15 of c: any point but 160
         b.transform.position = new Vector3(100, 0, 0);
-        c.transform.position = new Vector3(165, 0, 0);
+        c.transform.position = new Vector3(172, 0, 0);
         for (int i = 0; i < 40; i++)
             Assert.InRange(gm.GetFreeSpawnPoint(points).position.x, 0, 120);
 
@@ -424,14 +422,8 @@ public class MatchTests : GameTest
         Assert.True(Achieved("ac5a377819245b8d9bf4"));
 
         // outside a mission the player joins again by the room menu
-        Restart();
-        Click("MainPanel/PlayCampaignButton");
-        Click("MissionsPanel/PlayButton");
-        for (int i = 0; i < 600 && Engine.LoadedScene != "Factory"; i++)
-            Engine.Step();
-        Engine.Run(5);
+        gm = Play("MissionsPanel/PlayButton", true);
         Click("RoomMenu/JoinTeam1Button");
-        gm = GameManager.Instance;
         gm.myPlayer.shooter.transform.position = new Vector3(0, -150, 0);
         Engine.Run(200);
         Assert.True(gm.myPlayer.shooter == null);

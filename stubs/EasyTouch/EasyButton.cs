@@ -19,7 +19,6 @@ public class EasyButton : MonoBehaviour
 
     public ButtonAnchor Anchor { get { return mAnchor; } set { mAnchor = value; } }
     public Vector2 Offset { get { return mOffset; } set { mOffset = value; } }
-    public Vector2 Size { get { return mSize; } set { mSize = value; } }
     public Texture2D NormalTexture { get { return mNormalTexture; } set { mNormalTexture = value; } }
     public Texture2D ActiveTexture { get { return mActiveTexture; } set { mActiveTexture = value; } }
 

@@ -11,7 +11,6 @@ public class EasyJoystick : MonoBehaviour
 
     public JoystickAnchor JoyAnchor { get { return mJoyAnchor; } set { mJoyAnchor = value; } }
     public Vector2 JoystickPositionOffset { get { return mOffset; } set { mOffset = value; } }
-    public float ZoneRadius { get { return mZoneRadius; } set { mZoneRadius = value; } }
 
     // Centre of the joystick circle in GUI coordinates (origin top left): the circle touches the anchored
     // screen edges, then moves by JoystickPositionOffset.

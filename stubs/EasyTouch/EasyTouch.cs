@@ -1,4 +1,4 @@
-// Stand-in for the EasyTouch plug-in: EasyTouch (touch count, stationary tolerance, swipe events) and Gesture; the host feeds touches and swipes.
+// Stand-in for the EasyTouch plug-in: EasyTouch (touch count, swipe events; the stationary tolerance is accepted, not kept) and Gesture; the host feeds touches and swipes.
 using UnityEngine;
 
 public class Gesture
@@ -20,7 +20,6 @@ public class EasyTouch : MonoBehaviour
     public static event SwipeEndHandler On_SwipeEnd;
 
     static int touchCount;
-    static float stationaryTolerance = 15f;
 
     public static int GetTouchCount()
     {
@@ -33,14 +32,9 @@ public class EasyTouch : MonoBehaviour
         touchCount = Mathf.Max(0, count);
     }
 
+    // Nothing here reads the tolerance, so it is not kept.
     public static void SetStationnaryTolerance(float tolerance)
     {
-        stationaryTolerance = tolerance;
-    }
-
-    public static float GetStationnaryTolerance()
-    {
-        return stationaryTolerance;
     }
 
     // stand-in only: a swipe starts, moves or ends.

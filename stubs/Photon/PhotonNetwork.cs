@@ -83,7 +83,6 @@ public static class PhotonNetwork
     public static PhotonPlayer player { get; private set; }
     public static Room room { get; private set; }
     public static bool insideLobby { get; private set; }
-    public static bool inRoom { get { return room != null; } }
     public static bool connected { get { return offline || state == ConnectionState.Connected; } }
     public static ConnectionState connectionState { get { return offline ? ConnectionState.Connected : state; } }
     public static bool isMasterClient { get { return player.isMasterClient; } }
@@ -92,11 +91,6 @@ public static class PhotonNetwork
     {
         get { return player.name; }
         set { player.name = value; }
-    }
-
-    public static PhotonPlayer[] playerList
-    {
-        get { return room != null ? room.players.ToArray() : new[] { player }; }
     }
 
     public static bool offlineMode
@@ -181,27 +175,6 @@ public static class PhotonNetwork
             Send("OnJoinedLobby");
         });
         return true;
-    }
-
-    public static void Disconnect()
-    {
-        if (offline)
-        {
-            offlineMode = false;
-            Post(() => Send("OnDisconnectedFromPhoton"));
-            return;
-        }
-        if (state == ConnectionState.Disconnected)
-            return;
-        state = ConnectionState.Disconnecting;
-        Post(() =>
-        {
-            if (room != null)
-                Exit();
-            insideLobby = false;
-            state = ConnectionState.Disconnected;
-            Send("OnDisconnectedFromPhoton");
-        });
     }
 
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -414,7 +387,7 @@ public static class PhotonNetwork
 
     static bool Ready
     {
-        get { return room == null && connected && state != ConnectionState.Disconnecting; }
+        get { return room == null && connected; }
     }
 
     static bool CanOperate(string op)

@@ -95,7 +95,6 @@ public class Room : RoomInfo
 
     // The players in the room: the ones this process knows plus the other clients the host gave the room.
     public override int playerCount { get { return others + players.Count; } }
-    public string[] propertiesListedInLobby { get { return lobbyProps; } }
     internal bool IsFull { get { return maxPlayers > 0 && playerCount >= maxPlayers; } }
 
     public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
@@ -125,7 +124,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
         set { ownerPlayer = value; }
     }
 
-    public int ownerId { get { return owner.ID; } }
     public bool isMine { get { return owner == PhotonNetwork.player || PhotonNetwork.offlineMode || PhotonNetwork.room == null; } }
 
     // Targets that include this client run the [PunRPC] method now on every component of this object that has it;

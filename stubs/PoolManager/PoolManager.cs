@@ -177,15 +177,5 @@ namespace PathologicalGames
             }
             Debug.LogWarning("SpawnPool " + poolName + ": " + (instance != null ? instance.name : "null") + " was not spawned by this pool.");
         }
-
-        public bool IsSpawned(Transform instance)
-        {
-            foreach (PrefabPool prefabPool in prefabPools)
-            {
-                if (prefabPool.spawned.Contains(instance))
-                    return true;
-            }
-            return false;
-        }
     }
 }

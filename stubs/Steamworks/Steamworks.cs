@@ -40,7 +40,6 @@ namespace Steamworks
             m_GameID = nAppID.m_AppId & 0xFFFFFFul;
         }
 
-        public AppId_t AppID() { return new AppId_t((uint)(m_GameID & 0xFFFFFFul)); }
         public static explicit operator ulong(CGameID that) { return that.m_GameID; }
         public static explicit operator CGameID(ulong value) { return new CGameID(value); }
         public override string ToString() { return m_GameID.ToString(); }
@@ -113,7 +112,6 @@ namespace Steamworks
     public struct UserAchievementStored_t
     {
         public ulong m_nGameID;
-        public bool m_bGroupAchievement;
         public string m_rgchAchievementName;
         public uint m_nCurProgress;
         public uint m_nMaxProgress;
@@ -211,11 +209,6 @@ namespace Steamworks
                 SteamAPI.callResults.Add(this);
         }
 
-        public bool IsActive()
-        {
-            return m_hAPICall != SteamAPICall_t.Invalid;
-        }
-
         public void Cancel()
         {
             m_hAPICall = SteamAPICall_t.Invalid;
@@ -267,10 +260,6 @@ namespace Steamworks
         public static bool Init()
         {
             return On;
-        }
-
-        public static void Shutdown()
-        {
         }
 
         // Delivers the callbacks and call results queued so far; those queued meanwhile wait for the next call.
@@ -420,15 +409,6 @@ namespace Steamworks
                 if (!SteamAPI.achievementsToStore.Contains(pchName))
                     SteamAPI.achievementsToStore.Add(pchName);
             }
-            return true;
-        }
-
-        public static bool ClearAchievement(string pchName)
-        {
-            if (!Ready(pchName))
-                return false;
-            SteamAPI.achievements[pchName] = false;
-            SteamAPI.achievementsToStore.Remove(pchName);
             return true;
         }
 

@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
 
     public class BoxCollider : Collider
@@ -40,26 +39,12 @@ namespace UnityEngine
         [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
     }
 
-    public class SphereCollider : Collider
-    {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
-        [field: SerializeField] public float height { get; set; } = 2f;
-    }
-
     // No physics: Move moves the transform by the motion.
     public class CharacterController : Collider
     {
         [field: SerializeField] public Vector3 center { get; set; }
         [field: SerializeField] public float height { get; set; } = 2f;
         [field: SerializeField] public float radius { get; set; } = 0.5f;
-        public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
 
         public CollisionFlags Move(Vector3 motion)
@@ -67,11 +52,6 @@ namespace UnityEngine
             transform.position += motion;
             velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return CollisionFlags.None;
-        }
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime);
-            return isGrounded;
         }
     }
 
@@ -98,18 +78,9 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer
-    {
-    }
-
-    public class SkinnedMeshRenderer : Renderer
-    {
-    }
-
     public class Rigidbody : Component
     {
         [field: SerializeField] public bool isKinematic { get; set; }
-        [field: SerializeField] public bool useGravity { get; set; } = true;
         [field: SerializeField] public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
 
@@ -143,7 +114,6 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
     }
 
     // Holds named clips and their states; it does not advance time.
@@ -152,7 +122,6 @@ namespace UnityEngine
         [SerializeField] List<AnimationClip> clipList = new List<AnimationClip>();
         [SerializeField] List<string> clipNames = new List<string>();
         [field: SerializeField] public AnimationClip clip { get; set; }
-        [field: SerializeField] public bool playAutomatically { get; set; } = true;
         WrapMode mode;
         Dictionary<string, AnimationState> stateMap;
 
@@ -179,8 +148,6 @@ namespace UnityEngine
         public AnimationState this[string name] { get { return States.TryGetValue(name, out AnimationState s) ? s : null; } }
         public bool isPlaying { get { return States.Values.Any(s => s.enabled); } }
         public bool IsPlaying(string name) { return this[name]?.enabled == true; }
-        public int GetClipCount() { return States.Count; }
-        public AnimationClip GetClip(string name) { return this[name]?.clip; }
         public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
 
         public void AddClip(AnimationClip clip, string newName)
@@ -205,7 +172,6 @@ namespace UnityEngine
             state.weight = 1f;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
         public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
         public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0f; }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
@@ -222,9 +188,7 @@ namespace UnityEngine
     {
         [field: SerializeField] public AudioClip clip { get; set; }
         [field: SerializeField] public float volume { get; set; } = 1f;
-        [field: SerializeField] public float pitch { get; set; } = 1f;
         [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public bool mute { get; set; }
         [field: SerializeField] public bool playOnAwake { get; set; } = true;
         float endsAt = -1f;
         bool looping;
@@ -247,7 +211,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class Texture : Object

@@ -84,7 +84,6 @@ namespace UnityEngine
                 foreach (Action a in actions) Guard(a);
                 foreach (MonoBehaviour b in Running()) EnsureStarted(b);
                 foreach (MonoBehaviour b in Running()) if (b.started) Call(b, "FixedUpdate");
-                ResumeRoutines(Coroutine.Wait.FixedUpdate);
                 foreach (MonoBehaviour b in Running()) { EnsureStarted(b); if (b.enableCalled) Call(b, "Update"); }
                 RunInvokes();
                 ResumeRoutines(Coroutine.Wait.Frame);
@@ -359,20 +358,11 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public double due;
-            public float repeat;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            invocations.Add(new Invocation { owner = owner, method = method, due = Time.timeD + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invocations.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invocations.Any(i => i.owner == (object)owner && (method == null || i.method == method));
+            invocations.Add(new Invocation { owner = owner, method = method, due = Time.timeD + time });
         }
 
         static void RunInvokes()
@@ -382,7 +372,7 @@ namespace UnityEngine
                 if (!invocations.Contains(i)) continue;
                 if (i.owner.destroyed) { invocations.Remove(i); continue; }
                 if (i.due > Time.timeD + 1e-6) continue;
-                if (i.repeat > 0f) i.due += i.repeat; else invocations.Remove(i);
+                invocations.Remove(i);
                 if (!Call(i.owner, i.method))
                     Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
             }
@@ -418,7 +408,6 @@ namespace UnityEngine
                 c.child = null;
                 if (y is WaitForSeconds ws) { c.wait = Coroutine.Wait.Time; c.resumeAt = Time.timeD + ws.seconds; }
                 else if (y is WaitForEndOfFrame) c.wait = Coroutine.Wait.EndOfFrame;
-                else if (y is WaitForFixedUpdate) c.wait = Coroutine.Wait.FixedUpdate;
                 else if (y is Coroutine other)
                 {
                     if (other.done) continue;
@@ -476,23 +465,14 @@ namespace UnityEngine
     {
         internal bool awoken, enableCalled, started;
 
-        public bool useGUILayout { get; set; } = true;
-
         internal void EnabledChanged() { Engine.EnabledChanged(this); }
 
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopRoutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopRoutines(this, c => c.routine == routine); }
         public void StopAllCoroutines() { Engine.StopRoutines(this, null); }
 
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
     }
 
     public class YieldInstruction
@@ -501,7 +481,7 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, Time, EndOfFrame, FixedUpdate, Child }
+        internal enum Wait { Frame, Time, EndOfFrame, Child }
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal bool done, nested;
@@ -523,15 +503,8 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -547,19 +520,5 @@ namespace UnityEngine
         readonly float waitUntil;
         public WaitForSecondsRealtime(float time) { waitUntil = Time.realtimeSinceStartup + time; }
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < waitUntil - 1e-5f; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine
         }
 
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static bool GetButton(string buttonName) { return heldButtons.Contains(buttonName) || downButtons.Contains(buttonName); }
         public static bool GetButtonDown(string buttonName) { return downButtons.Contains(buttonName); }
         public static bool GetKey(string name) { return downKeys.Contains(name.ToLowerInvariant()); }
@@ -56,7 +55,6 @@ namespace UnityEngine
             if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return downMouse.Contains(key - KeyCode.Mouse0);
             return downKeys.Contains(KeyName(key));
         }
-        public static bool GetMouseButton(int button) { return downMouse.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return downMouse.Contains(button); }
 
         internal static string KeyName(KeyCode key)
@@ -87,12 +85,10 @@ namespace UnityEngine
 
         public static float time { get { return (float)timeD; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get { return (float)unscaledD; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return (float)unscaledD; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get { return Engine.FrameCount; } }
 
         internal static void Advance(float dt)
         {
@@ -116,7 +112,6 @@ namespace UnityEngine
         public static int height { get { return 720; } }
         public static float dpi { get { return 96f; } }
         public static bool lockCursor { get; set; }
-        public static bool fullScreen { get; set; }
     }
 
     public static class Application
@@ -125,13 +120,9 @@ namespace UnityEngine
         public static bool QuitRequested { get; private set; } // stand-in only
 
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static string loadedLevelName { get { return Engine.LoadedScene; } }
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void LoadLevel(string name) { Engine.LoadLevel(name); }
-        public static AsyncOperation LoadLevelAsync(string name) { Engine.LoadLevel(name); return new AsyncOperation(); }
         public static void OpenURL(string url)
         {
             OpenedUrls.Add(url);
@@ -184,7 +175,6 @@ namespace UnityEngine
     {
         public GUIStyle() { }
         public GUIStyle(GUIStyle other) { }
-        public int fontSize { get; set; }
     }
 
     // Messages go to stderr, as a player's log would, and are kept for the host.
@@ -200,12 +190,10 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("Log", message); }
         public static void Log(object message, Object context) { Write("Log", message); }
-        public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogWarning(object message, Object context) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
         public static void LogError(object message, Object context) { Write("Error", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception", exception); }
     }
 
@@ -232,7 +220,6 @@ namespace UnityEngine
                 return deviceId;
             }
         }
-        public static string deviceModel { get { return "PC"; } }
 
         public static void SetDeviceUniqueIdentifier(string id) { deviceId = id; } // stand-in only: null restores the machine's id
     }
@@ -240,39 +227,19 @@ namespace UnityEngine
     // No physics simulation here: casts hit nothing; the host sends trigger messages itself.
     public static class Physics
     {
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
             return false;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            return false;
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity); }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
 
     // AddComponent adds the required components first, as Unity does.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]

@@ -31,7 +31,6 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
-        [field: SerializeField] public bool interactable { get; set; } = true;
         public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
     }
@@ -43,8 +42,8 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
+    // Kept without members: src/GLButtonData.cs has `using UnityEngine.SceneManagement;`, which needs the namespace.
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
     }
 }

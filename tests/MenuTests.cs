@@ -50,7 +50,13 @@ public class MenuTests : GameTest
     [Fact]
     public void GuestSignInShowsTheMainPanelAndTheUpBar()
     {
-        NGUIMainMenu menu = StartMenu();
+        Scenes.StartMenu();
+        Engine.Run(3);
+        NGUIMainMenu menu = NGUIMainMenu.Instance;
+        Assert.True(menu.loadingPanel.gameObject.activeInHierarchy);
+        Assert.False(menu.mainPanel.gameObject.activeSelf);
+        Assert.False(menu.upBarPanel.gameObject.activeSelf);
+        Settle();
         Assert.True(menu.mainPanel.gameObject.activeInHierarchy);
         Assert.False(menu.loadingPanel.gameObject.activeSelf);
         Assert.StartsWith("Shooter", Label("UpBar/NameLabel"));
@@ -93,8 +99,14 @@ public class MenuTests : GameTest
     [Fact]
     public void OptionsAreSavedAndReadBackAtTheNextStart()
     {
-        StartMenu();
+        NGUIMainMenu menu = StartMenu();
         Click("UpBar/SettingsButton");
+        Assert.Equal(0.5f, menu.optionsSensitivitySlider.value);
+        Assert.True(menu.optionsMediumQualityButton.value);
+        Assert.True(menu.optionsChatToggle.value);
+        Assert.False(menu.invertYAxisToggle.value);
+        Assert.False(menu.antialisingToggle.value);
+        Assert.True(menu.joystickLeftToggle.value);
         Widget<UISlider>("OptionsPanel/VolumeSlider").value = 0.25f;
         Widget<UISlider>("OptionsPanel/SensitivitySlider").value = 0.75f;
         Widget<UIToggle>("OptionsPanel/HighQualityButton").value = true;
@@ -109,7 +121,7 @@ public class MenuTests : GameTest
         Assert.Equal("Купить", ScriptLocalization.Get("Buy"));
         Assert.Equal(5, QualitySettings.GetQualityLevel());
 
-        NGUIMainMenu menu = Restart();
+        menu = Restart();
         Assert.Equal("Neo", Label("UpBar/NameLabel"));
         Assert.Equal("Russian", LocalizationManager.CurrentLanguage);
         Assert.Equal(0.25f, AudioListener.volume);
@@ -253,6 +265,8 @@ public class MenuTests : GameTest
         Assert.Equal("You are not logged into Steam.", PopupMessage());
         Assert.False(Active("WeaponsPanel/SkinButton1"));
         Assert.True(Active("WeaponsPanel/SkinButton"));
+        Click("WeaponsPanel/Grenade");
+        Assert.False(Active("WeaponsPanel/SkinButton"));
 
         UseSteam("Tester");
         Restart();
@@ -351,9 +365,10 @@ public class MenuTests : GameTest
         StartMenu();
         Profile.OnKill();
         Profile.OnKill();
+        Profile.OnKill();
         Grant(250, 1500);
         Click("MainPanel/ProfileButton");
-        Assert.Equal("2\n1500\n2\n250", Label("ProfilePanel/ProfileLabel"));
+        Assert.Equal("2\n1500\n3\n250", Label("ProfilePanel/ProfileLabel"));
         AssertRanClean();
     }
 }

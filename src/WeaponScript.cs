@@ -19,21 +19,24 @@ public class WeaponScript : MonoBehaviour
     /// ammunition at full ammo factor.
     /// </summary>
     [System.Serializable]
-    public class MachineGun
+    public class Magazine
     {
-        public int bulletsPerClip = 30;
-        public int baseClips = 120;
-        public int clips = 120;
-        public int bulletsLeft = 30;
-    }
+        public int bulletsPerClip;
+        public int baseClips;
+        public int clips;
+        public int bulletsLeft;
 
-    [System.Serializable]
-    public class Shotgun
-    {
-        public int bulletsPerClip = 8;
-        public int baseClips = 32;
-        public int clips = 32;
-        public int bulletsLeft = 8;
+        public Magazine(int bulletsPerClip, int baseClips)
+        {
+            this.bulletsPerClip = bulletsLeft = bulletsPerClip;
+            this.baseClips = clips = baseClips;
+        }
+
+        public void Refill(float ammoFactor)
+        {
+            clips = Mathf.CeilToInt(baseClips * ammoFactor);
+            bulletsLeft = bulletsPerClip;
+        }
     }
 
     /// <summary>
@@ -48,8 +51,8 @@ public class WeaponScript : MonoBehaviour
 
     public string weaponName = string.Empty;
     public gunType GunType = gunType.MACHINEGUN;
-    public MachineGun machineGun = new MachineGun();
-    public Shotgun ShotGun = new Shotgun();
+    public Magazine machineGun = new Magazine(30, 120);
+    public Magazine ShotGun = new Magazine(8, 32);
     public GrenadeLauncher grenadeLauncher = new GrenadeLauncher();
     public bool AutoAimEnable;
 
@@ -74,12 +77,10 @@ public class WeaponScript : MonoBehaviour
         {
         case gunType.MACHINEGUN:
         case gunType.RIFLE:
-            machineGun.clips = Mathf.CeilToInt(machineGun.baseClips * AmmoFactor);
-            machineGun.bulletsLeft = machineGun.bulletsPerClip;
+            machineGun.Refill(AmmoFactor);
             break;
         case gunType.SHOTGUN:
-            ShotGun.clips = Mathf.CeilToInt(ShotGun.baseClips * AmmoFactor);
-            ShotGun.bulletsLeft = ShotGun.bulletsPerClip;
+            ShotGun.Refill(AmmoFactor);
             break;
         case gunType.GRENADE_LAUNCHER:
             grenadeLauncher.ammoCount = Mathf.CeilToInt(grenadeLauncher.baseAmmoCount * AmmoFactor);

@@ -2,30 +2,15 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Game-wide event bus. Handlers receive the bus itself as sender. The bus lives on a hidden
-/// object that survives scene loads, which also runs the deferred deliveries.
+/// Game-wide event bus. Handlers receive the bus itself as sender. Deferred deliveries run on the
+/// hidden coroutine host that survives scene loads (I2.CoroutineManager).
 /// </summary>
-public class EventsManager : MonoBehaviour
+public class EventsManager
 {
     public delegate void GameEventHandler(EventsManager sender, GameEventArgs gameEvent);
 
-    private static EventsManager mInstance;
+    private static readonly EventsManager mInstance = new EventsManager();
     private static GameEventHandler mHandlers;
-
-    private static EventsManager Instance
-    {
-        get
-        {
-            if (mInstance == null)
-            {
-                GameObject obj = new GameObject("_EventsManager");
-                obj.hideFlags |= HideFlags.HideAndDontSave;
-                mInstance = obj.AddComponent<EventsManager>();
-                DontDestroyOnLoad(obj);
-            }
-            return mInstance;
-        }
-    }
 
     public static void Register(GameEventHandler handler)
     {
@@ -42,7 +27,7 @@ public class EventsManager : MonoBehaviour
     {
         GameEventHandler handlers = mHandlers;
         if (handlers != null)
-            handlers(Instance, gameEvent);
+            handlers(mInstance, gameEvent);
     }
 
     /// <summary>
@@ -50,10 +35,10 @@ public class EventsManager : MonoBehaviour
     /// </summary>
     public static void SendEventDeferred(GameEventArgs gameEvent)
     {
-        Instance.StartCoroutine(Instance.SendNextFrame(gameEvent));
+        I2.CoroutineManager.Start(SendNextFrame(gameEvent));
     }
 
-    private IEnumerator SendNextFrame(GameEventArgs gameEvent)
+    private static IEnumerator SendNextFrame(GameEventArgs gameEvent)
     {
         yield return null;
         SendEvent(gameEvent);

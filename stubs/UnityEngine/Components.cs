@@ -39,19 +39,26 @@ namespace UnityEngine
         [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
     }
 
-    // No physics: Move moves the transform by the motion.
+    // Move moves the transform by the motion and stops on the top of a non-trigger BoxCollider below; nothing else blocks it.
     public class CharacterController : Collider
     {
         [field: SerializeField] public Vector3 center { get; set; }
         [field: SerializeField] public float height { get; set; } = 2f;
         [field: SerializeField] public float radius { get; set; } = 0.5f;
         public Vector3 velocity { get; private set; }
+        public bool isGrounded { get; private set; }
 
         public CollisionFlags Move(Vector3 motion)
         {
+            Vector3 start = transform.position;
+            float bottom = transform.TransformPoint(center).y - height / 2f;
             transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-            return CollisionFlags.None;
+            float? ground = motion.y <= 0f ? Physics.Ground(this, bottom, bottom + motion.y) : null;
+            isGrounded = ground != null;
+            if (isGrounded)
+                transform.position += Vector3.up * (ground.Value - (bottom + motion.y));
+            velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
 

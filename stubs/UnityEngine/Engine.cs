@@ -51,6 +51,7 @@ namespace UnityEngine
             Screen.lockCursor = false;
             AudioListener.volume = 1f;
             PlayerPrefs.Reload();
+            Physics.Reset();
         }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; } // stand-in only
@@ -84,6 +85,7 @@ namespace UnityEngine
                 foreach (Action a in actions) Guard(a);
                 foreach (MonoBehaviour b in Running()) EnsureStarted(b);
                 foreach (MonoBehaviour b in Running()) if (b.started) Call(b, "FixedUpdate");
+                Physics.Step();
                 foreach (MonoBehaviour b in Running()) { EnsureStarted(b); if (b.enableCalled) Call(b, "Update"); }
                 RunInvokes();
                 ResumeRoutines(Coroutine.Wait.Frame);

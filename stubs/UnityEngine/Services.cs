@@ -224,16 +224,6 @@ namespace UnityEngine
         public static void SetDeviceUniqueIdentifier(string id) { deviceId = id; } // stand-in only: null restores the machine's id
     }
 
-    // No physics simulation here: casts hit nothing; the host sends trigger messages itself.
-    public static class Physics
-    {
-        public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            return false;
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]

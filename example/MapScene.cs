@@ -52,6 +52,7 @@ public static partial class Scenes
             teamB.Add(point.transform);
         }
 
+        BuildFloor();
         BuildLadder();
         BuildHud();
         BuildTouchControls();
@@ -129,6 +130,15 @@ public static partial class Scenes
         }
     }
 
+    /// <summary>The ground: one box whose top (y -1) carries the players' feet at the spawn points, with its edges 20 units beyond them.</summary>
+    static void BuildFloor()
+    {
+        BoxCollider floor = Obj("Floor").AddComponent<BoxCollider>();
+        floor.center = new Vector3(80, -1.5f, 60);
+        floor.size = new Vector3(200, 1, 160);
+    }
+
+    /// <summary>A ladder 10 units high: its trigger runs from the floor to the top.</summary>
     static void BuildLadder()
     {
         GameObject ladder = Obj("Ladder");
@@ -136,6 +146,8 @@ public static partial class Scenes
         ladder.transform.position = new Vector3(20, 0, 60);
         BoxCollider trigger = ladder.AddComponent<BoxCollider>();
         trigger.isTrigger = true;
+        trigger.center = new Vector3(0, 5, 0);
+        trigger.size = new Vector3(1, 10, 1);
         Ladder component = ladder.AddComponent<Ladder>();
         GameObject bottom = Obj("LadderBottom", ladder);
         bottom.transform.position = new Vector3(20, 0, 60);
@@ -277,7 +289,9 @@ public static partial class Scenes
 
         GameObject body = Obj("Body", prefab);
         body.transform.localPosition = new Vector3(0, 1, 0);
-        PlayerDamage.HitBoxes bodyBox = new PlayerDamage.HitBoxes(body.AddComponent<BoxCollider>(), 34);
+        BoxCollider bodyCollider = body.AddComponent<BoxCollider>();
+        bodyCollider.size = new Vector3(1.2f, 1, 1.2f); // wider than the controller, so shots meet it first
+        PlayerDamage.HitBoxes bodyBox = new PlayerDamage.HitBoxes(bodyCollider, 34);
         bodyBox.boxName = "Body";
         damage.hitBoxes.Add(bodyBox);
 

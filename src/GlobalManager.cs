@@ -103,6 +103,8 @@ public class GlobalManager : MonoBehaviour {
 					{
 						SteamUserStats.SetAchievement( a.key );
 						SteamUserStats.StoreStats();
+						Instance.showAchievementPopup = a;
+						Instance.achievementPopupTime = 8.0f;
 					}
 				}
 			}
@@ -110,7 +112,8 @@ public class GlobalManager : MonoBehaviour {
     }
 
     private void Update() {
-        
+        if (achievementPopupTime > 0.0f)
+            achievementPopupTime -= Time.deltaTime;
     }
     #endregion
 
@@ -162,8 +165,6 @@ public class GlobalManager : MonoBehaviour {
                 "" + showAchievementPopup.name + "\nAchievement Unlocked!");
             GUI.color = oldColour;
 
-            // Nothing in this class counts achievementPopupTime down, so this branch only runs
-            // once something else lowers it.
             if(achievementPopupTime <= 0.0f) {
                 achievementPopupTime = 0.0f;
                 showAchievementPopup = null;

@@ -61,6 +61,18 @@ public class SteamTests : GameTest
     }
 
     [Fact]
+    public void AnUnlockedAchievementShowsItsPopupForEightSeconds()
+    {
+        UseSteam("Tester");
+        StartMenu();
+        Click("MainPanel/GiftBox");
+        Click("GiftPanel/CollectButton");
+        Assert.Contains("Collect gift\nAchievement Unlocked!", GUI.LabelsDrawn);
+        Engine.Run(400);
+        Assert.DoesNotContain("Collect gift\nAchievement Unlocked!", GUI.LabelsDrawn);
+    }
+
+    [Fact]
     public void AnUnlockedAchievementIsNotStoredAgain()
     {
         UseSteam("Tester");

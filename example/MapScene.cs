@@ -152,6 +152,7 @@ public static partial class Scenes
         gameMenu.hpLabel = Label(hud, "HpLabel");
         gameMenu.lowerInfoLabel = Label(hud, "LowerInfoLabel");
         gameMenu.actionsInfoLabel = Label(hud, "ActionsInfoLabel");
+        gameMenu.menuSceneName = MainMenuScene;
     }
 
     static void BuildTouchControls()

@@ -78,7 +78,7 @@ public class MissionsManager : MonoBehaviour
         MissionTwo.progress = progress;
         if (progress % 2 == 1)
         {
-            MissionTwo.missionType = MissionType.KILLMIX;
+            MissionTwo.missionType = MissionType.KILL_ENEMIES;
             MissionTwo.todo = 5 + 5 * progress;
         }
         else
@@ -101,6 +101,43 @@ public class MissionsManager : MonoBehaviour
         MissionThree.mapId = (progress + 1) % mapCount;
         MissionThree.rewardCash = 400 + 100 * progress;
         MissionThree.rewardXp = 200 + 50 * progress;
+    }
+
+    /// <summary>
+    /// Whether the current mission's goal is met: the local player's kills (his team's score in a
+    /// team deathmatch) reach todo, or, to survive, todo minutes have passed.
+    /// </summary>
+    public bool IsCurrentMissionDone(GameManager game, float seconds)
+    {
+        Mission mission = GetCurrentMission();
+        switch (mission.missionType)
+        {
+        case MissionType.SURVIVE:
+            return seconds >= mission.todo * 60;
+        case MissionType.TEAM_DEATHMATCH:
+            return (game.myPlayer.teamName == game.room.team_1.teamName ? game.Team1Score : game.Team2Score) >= mission.todo;
+        default:
+            return game.myPlayer.kills >= mission.todo;
+        }
+    }
+
+    /// <summary>
+    /// Pays the current mission's reward cash and XP, raises its progress counter and unlocks
+    /// "Complete mission"; the match's end saves the profile.
+    /// </summary>
+    public void CompleteCurrentMission()
+    {
+        Mission mission = GetCurrentMission();
+        PlayerProfile profile = GlobalManager.Instance.profile;
+        profile.AddCash(mission.rewardCash);
+        profile.AddXp(mission.rewardXp);
+        if (mission == MissionOne)
+            profile.MissionProgressOne++;
+        else if (mission == MissionTwo)
+            profile.MissionProgressTwo++;
+        else
+            profile.MissionProgressThree++;
+        GlobalManager.UnlockAchievement("Complete mission");
     }
 
     public void LeaveMission()

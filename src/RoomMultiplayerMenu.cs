@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The online match room: the two teams with their spawn points, the room's options read from
-/// its properties, the join buttons and the local player's respawn.
+/// its properties, the join buttons and the local player's respawn. The round ends after the
+/// room's "RoundDuration" seconds.
 /// </summary>
 public class RoomMultiplayerMenu : MonoBehaviour
 {
@@ -22,6 +23,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
     [System.NonSerialized]
     public bool doubleJumpForce;
 
+    float startTime;
+
     void Awake()
     {
         Instance = this;
@@ -34,6 +37,7 @@ public class RoomMultiplayerMenu : MonoBehaviour
 
     void Start()
     {
+        startTime = Time.time;
         Room room = PhotonNetwork.room;
         if (room == null)
             return;
@@ -49,6 +53,25 @@ public class RoomMultiplayerMenu : MonoBehaviour
             scores.Add("Team2Score", GetRoomInt(room, "Team2Score"));
             room.SetCustomProperties(scores, null, false);
         }
+    }
+
+    /// <summary>
+    /// At the round's end, "Multiplayer win" where the local player's team has the higher score,
+    /// then back to the menu.
+    /// </summary>
+    void Update()
+    {
+        Room room = PhotonNetwork.room;
+        if (room == null || Time.time - startTime < GetRoomInt(room, "RoundDuration"))
+            return;
+
+        GlobalManager.Instance.OnRoundEnded();
+        string teamName = PhotonNetwork.player.customProperties["TeamName"] as string;
+        int score1 = GetRoomInt(room, "Team1Score");
+        int score2 = GetRoomInt(room, "Team2Score");
+        if (teamName == team_1.teamName ? score1 > score2 : teamName == team_2.teamName && score2 > score1)
+            GlobalManager.UnlockAchievement("Multiplayer win");
+        NGUIGameMenu.EndMatch();
     }
 
     void OnDestroy()

@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The offline match room, on the same object as GameManager: the two teams with their spawn
 /// points, the match options, and the join buttons that put the local player into the fight.
+/// A mission ends when its goal is met, any other match after GameManager.roundDuration seconds.
 /// </summary>
 public class RoomSingleplayerMenu : MonoBehaviour
 {
@@ -23,9 +24,32 @@ public class RoomSingleplayerMenu : MonoBehaviour
     [System.NonSerialized]
     public bool joinedBattle;
 
+    float startTime;
+
     void Awake()
     {
         Instance = this;
+    }
+
+    void Start()
+    {
+        startTime = Time.time;
+    }
+
+    void Update()
+    {
+        MissionsManager missions = GlobalManager.Instance.missions;
+        float seconds = Time.time - startTime;
+        if (missions.MissionIsActive())
+        {
+            if (joinedBattle && missions.IsCurrentMissionDone(GameManager.Instance, seconds))
+            {
+                missions.CompleteCurrentMission();
+                NGUIGameMenu.EndMatch();
+            }
+        }
+        else if (seconds >= GameManager.roundDuration)
+            NGUIGameMenu.EndMatch();
     }
 
     void OnDestroy()

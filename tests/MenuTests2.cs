@@ -105,7 +105,7 @@ public class MenuTests2 : GameTest
         Assert.Equal("Kill 15 enemies", Label("Mission1/MissionText"));
         Assert.Equal("300", Label("Mission1/Reward/RewardCashLabel"));
         Assert.Equal("150", Label("Mission1/Reward/RewardXpLabel"));
-        Assert.Equal("Kill 10 enemies with different weapons", Label("Mission2/MissionText"));
+        Assert.Equal("Kill 10 enemies", Label("Mission2/MissionText"));
         Assert.Equal("400", Label("Mission2/Reward/RewardCashLabel"));
         Assert.Equal("200", Label("Mission2/Reward/RewardXpLabel"));
         Assert.Equal("Get 15 kills for your team", Label("Mission3/MissionText"));

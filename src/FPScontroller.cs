@@ -18,7 +18,7 @@ public class FPScontroller : MonoBehaviour
     void Start()
     {
         controller = GetComponent<CharacterController>();
-        playerCamera = GetComponentInChildren<Camera>().transform;
+        playerCamera = GetComponentInChildren<Camera>(true).transform;
         // Online, another client's player is moved by that client.
         PhotonView view = GetComponent<PhotonView>();
         enabled = view == null || view.isMine;
@@ -44,8 +44,8 @@ public class FPScontroller : MonoBehaviour
             float height = controller.height;
             controller.height = crouching ? height / 2 : height * 2;
             transform.position += Vector3.up * (controller.height - height) / 2;
+            GameInput.SetCrouchStandButtons(true, crouching);
         }
-        GameInput.SetCrouchStandButtons(true, crouching);
 
         if (controller.isGrounded)
             velocity = Vector3.up * (GameInput.GetButtonJump() ? (GameUtils.GetDoubleJumpForce() ? 16 : 8) : 0);

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -92,7 +93,7 @@ public class WeaponScript : MonoBehaviour
 
     /// <summary>
     /// The local player's drawn weapon (under a player whose FPScontroller runs): the reload input or an empty
-    /// magazine reloads from clips in 2 s; while fire is held it shoots every 0.5 - 0.4 * FireRateFactor seconds,
+    /// magazine reloads from clips; while fire is held it shoots every 0.5 - 0.4 * FireRateFactor seconds,
     /// spending a round, along the camera's forward spread by up to (1 - AccuracyFactor) * 0.05 (0.02 aiming).
     /// </summary>
     void Update()
@@ -102,13 +103,10 @@ public class WeaponScript : MonoBehaviour
             return;
         bool launcher = GunType == gunType.GRENADE_LAUNCHER;
         Magazine magazine = (GunType == gunType.SHOTGUN) ? ShotGun : machineGun;
-        if (!launcher && magazine.clips > 0 && magazine.bulletsLeft < magazine.bulletsPerClip && (GameInput.GetReloadDown() || magazine.bulletsLeft == 0))
+        if (!launcher && magazine.clips > 0 && magazine.bulletsLeft < magazine.bulletsPerClip && (GameInput.GetReloadDown() || magazine.bulletsLeft == 0) && Time.time >= nextShotTime)
         {
-            int rounds = Mathf.Min(magazine.bulletsPerClip - magazine.bulletsLeft, magazine.clips);
-            magazine.bulletsLeft += rounds;
-            magazine.clips -= rounds;
             nextShotTime = Time.time + 2;
-            GetComponent<WeaponAnimation>().Reloading(2);
+            StartCoroutine(Reload(magazine));
         }
         else if (GameInput.GetActivatePressed() && Time.time >= nextShotTime && (launcher ? grenadeLauncher.ammoCount : magazine.bulletsLeft) > 0)
         {
@@ -120,6 +118,18 @@ public class WeaponScript : MonoBehaviour
             float spread = (1 - AccuracyFactor) * (GameInput.GetButtonAim() ? 0.02f : 0.05f);
             Shoot(transform.TransformDirection(new Vector3(Random.Range(-spread, spread), Random.Range(-spread, spread), 1)));
         }
+    }
+
+    /// <summary>
+    /// Plays the reload over 2 s, then fills the magazine from clips.
+    /// </summary>
+    IEnumerator Reload(Magazine magazine)
+    {
+        GetComponent<WeaponAnimation>().Reloading(2);
+        yield return new WaitForSeconds(2);
+        int rounds = Mathf.Min(magazine.bulletsPerClip - magazine.bulletsLeft, magazine.clips);
+        magazine.bulletsLeft += rounds;
+        magazine.clips -= rounds;
     }
 
     /// <summary>

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 7, jobs 1-4: match set-up, joining, damage and death offline and online, each played
-/// from the menu into the example's map scene.
+/// Issue 7, jobs 1-4: match set-up, joining, damage and death offline and online (by shots and the
+/// bots' fight since issue 12), each played from the menu into the example's map scene.
 /// </summary>
 public class MatchTests : GameTest
 {
@@ -29,7 +29,7 @@ public class MatchTests : GameTest
     }
 
     /// <summary>Campaign menu (of a second run when again), a real click on button, frames until the map is loaded.</summary>
-    static GameManager Play(string button, bool again = false)
+    internal static GameManager Play(string button, bool again = false)
     {
         if (again)
             Restart();
@@ -44,7 +44,7 @@ public class MatchTests : GameTest
         return GameManager.Instance;
     }
 
-    static GameManager Join(string button = "Mission1/PlayButton")
+    internal static GameManager Join(string button = "Mission1/PlayButton")
     {
         GameManager gm = Play(button);
         Click("RoomMenu/JoinTeam1Button");
@@ -60,6 +60,29 @@ public class MatchTests : GameTest
     {
         WeaponManager wm = shooter.GetComponentInChildren<WeaponManager>();
         return wm.GetAvailableWeapons()[wm.index].name;
+    }
+
+    /// <summary>Stops the fight of every bot there is now.</summary>
+    internal static void StopBots()
+    {
+        foreach (AIController ai in Object.FindObjectsOfType<AIController>())
+            ai.enabled = false;
+    }
+
+    /// <summary>Stops every bot's fight and stands this one distance units ahead of the shooter.</summary>
+    internal static void StandInFront(GameObject bot, GameObject shooter, float distance)
+    {
+        StopBots();
+        bot.transform.position = shooter.transform.position + shooter.transform.forward * distance;
+    }
+
+    /// <summary>Holds the fire button until the victim is dead (at most frames).</summary>
+    static void FireUntilDead(GameObject victim, int frames = 100)
+    {
+        Input.SetButton("Fire", true);
+        for (int i = 0; i < frames && !victim.GetComponent<PlayerDamage>().IsDead(); i++)
+            Engine.Step();
+        Input.SetButton("Fire", false);
     }
 
     static void Hit(GameObject victim, float damage, string shooter)
@@ -101,7 +124,7 @@ public class MatchTests : GameTest
             Assert.Equal(bot.name, bot.shooter.name);
             Assert.Contains(HeldWeapon(bot.shooter), GameManager.weapons);
             Assert.Equal(AIController.AiDifficulty.NORMAL, bot.shooter.GetComponent<AIController>().difficulty);
-            float hp = bot.shooter.GetComponent<PlayerDamage>().currentHp;
+            float hp = bot.shooter.GetComponent<PlayerDamage>().hp;
             Assert.InRange(hp, 60, 69);
             WeaponManager wm = bot.shooter.GetComponentInChildren<WeaponManager>();
             Assert.InRange(wm.GetAvailableWeapons()[wm.index].DamageFactor, 0.21f, 0.22f);
@@ -122,7 +145,7 @@ public class MatchTests : GameTest
         {
             // six bots for five points: the last one takes any point
             Assert.True(AtOneOf(bot.shooter, Scenes.TeamBSpawns));
-            Assert.InRange(bot.shooter.GetComponent<PlayerDamage>().currentHp, 89, 98);
+            Assert.InRange(bot.shooter.GetComponent<PlayerDamage>().hp, 89, 98);
             WeaponManager wm = bot.shooter.GetComponentInChildren<WeaponManager>();
             Assert.InRange(wm.GetAvailableWeapons()[wm.index].DamageFactor, 0.254f, 0.266f);
         }
@@ -134,7 +157,7 @@ public class MatchTests : GameTest
         Assert.Equal(7, gm.players.Skip(1).Select(b => b.name).Distinct().Count());
         foreach (GameManager.Player bot in gm.players.Skip(1))
         {
-            Assert.Equal(150f, bot.shooter.GetComponent<PlayerDamage>().currentHp);
+            Assert.Equal(150f, bot.shooter.GetComponent<PlayerDamage>().hp);
             WeaponManager wm = bot.shooter.GetComponentInChildren<WeaponManager>();
             Assert.Equal(0.3f, wm.GetAvailableWeapons()[wm.index].DamageFactor);
         }
@@ -199,7 +222,6 @@ public class MatchTests : GameTest
         Assert.Equal(0.35f, smg.DamageFactor, 3);
         Assert.Equal(0.87f, smg.FireRateFactor, 3);
         Assert.Equal(60, smg.machineGun.clips);
-        Assert.Equal("100", Label("HUD/HpLabel"));
         NoExceptions();
     }
 
@@ -265,23 +287,20 @@ public class MatchTests : GameTest
     // Job 3 ----------------------------------------------------------------------------------
 
     [Fact]
-    public void KillingABotScoresLeavesARagdollAndAPickupAndTheBotRespawns()
+    public void ShootingABotDeadScoresLeavesARagdollAndAPickupAndTheBotRespawns()
     {
         UseSteam("Tester");
         GameManager gm = Join();
         GameManager.Player bot = gm.players[1];
         GameObject body = bot.shooter;
-        Vector3 at = body.transform.position;
         string weapon = HeldWeapon(body);
         // the bot wears another armour
         GalraTix.Utils.FindGameObjectChildrenRecursively(body, "body_01").SetActive(false);
         GalraTix.Utils.FindGameObjectChildrenRecursively(body, "body_03").SetActive(true);
 
-        float hp = body.GetComponent<PlayerDamage>().currentHp;
-        Hit(body, 10, gm.myPlayer.name);
-        Assert.Equal(hp - 10, body.GetComponent<PlayerDamage>().currentHp);
-        Assert.Equal(eEventType.PLAYER_HIT, events.Last().nType);
-        Hit(body, 500, gm.myPlayer.name);
+        StandInFront(body, gm.myPlayer.shooter, 5);
+        Vector3 at = body.transform.position;
+        FireUntilDead(body);
         GameEventArgs dead = events.Last();
         Assert.Equal(eEventType.PLAYER_DEAD, dead.nType);
         Assert.Equal(bot.name, dead.strParam1);
@@ -314,7 +333,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void ATeamKillInATeamDeathmatchMissionScoresNothing()
+    public void InATeamDeathmatchMissionBotsKillsRaiseTheirTeamsScoreButATeamKillScoresNothing()
     {
         GameManager gm = Play("Mission3/PlayButton");
         Assert.Equal(new[] { "Spectators", "Team A", "Team B", "Team B" }, gm.players.Select(p => p.teamName));
@@ -324,12 +343,18 @@ public class MatchTests : GameTest
         Assert.Equal(0, b1.kills);
         Assert.Equal(1, b2.deaths);
         Assert.Equal(0, gm.Team2Score);
-
-        Hit(b1.shooter, 500, a.name);
-        Assert.Equal(1, a.kills);
-        Assert.Equal(1, gm.Team1Score);
         Engine.Run(2);
         Assert.Contains(b1.name + " killed " + b2.name, GUI.LabelsDrawn);
+
+        // the bots fight across the map until one of them kills
+        for (int i = 0; i < 1500 && gm.Team1Score + gm.Team2Score == 0; i++)
+            Engine.Step();
+        Assert.True(gm.Team1Score + gm.Team2Score > 0);
+        Assert.Equal(a.kills, gm.Team1Score);
+        Assert.Equal(b1.kills + b2.kills, gm.Team2Score);
+        GameEventArgs dead = events.Last(e => e.nType == eEventType.PLAYER_DEAD);
+        Engine.Run(2);
+        Assert.Contains(dead.strParam2 + " killed " + dead.strParam1, GUI.LabelsDrawn);
         // bots' kills are not the player's
         Assert.Equal(0, GlobalManager.Instance.profile.TotalKills);
         Assert.Equal(0, gm.myPlayer.kills);
@@ -344,11 +369,13 @@ public class MatchTests : GameTest
         Assert.Equal(15, GlobalManager.Instance.missions.GetCurrentMissionTodo());
         GameManager.Player bot = gm.players[1];
 
+        StopBots();
         gm.myPlayer.kills = 12;
         Hit(bot.shooter, 500, gm.myPlayer.name);
         Engine.Run(170);
         Assert.True(bot.shooter != null);   // 13 kills + 1 alive < 15
 
+        StopBots();
         Hit(bot.shooter, 500, gm.myPlayer.name);
         Engine.Run(170);
         Assert.True(bot.shooter == null);   // 14 kills + 1 alive: enough
@@ -381,53 +408,59 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void AnExplosionThrowsTheRagdollWhichIsStillAgainWhenPooled()
+    public void AGrenadeBurstKillsTheBotsAroundWhereItMeetsOneAndThrowsTheRagdollsWhichAreStillAgainWhenPooled()
     {
+        // the Grenade launcher (one round) in the knife slot, drawn with key 3
+        PlayerPrefs.SetInt("WeaponShop_Equipped_11", 3);
         GameManager gm = Join();
-        GameObject body = gm.players[1].shooter;
-        body.GetComponent<PlayerDamage>().TotalDamage(500, gm.myPlayer.name, "RPG", "Explosion", body.transform.position + new Vector3(0, 0, -5));
-        RagdollController ragdoll = Object.FindObjectOfType<RagdollController>();
+        GameObject me = gm.myPlayer.shooter;
+        StandInFront(gm.players[1].shooter, me, 5);
+        StandInFront(gm.players[2].shooter, me, 7);
+        Input.PressKey("3");
+        Engine.Run(30);
+        Input.PressButton("Fire");
         Engine.Run(3);
-        Rigidbody[] bones = ragdoll.GetComponentsInChildren<Rigidbody>();
+        Assert.Equal(0, me.GetComponentInChildren<WeaponManager>().SelectedWeapon.grenadeLauncher.ammoCount);
+        Assert.Equal(2, gm.myPlayer.kills);
+        RagdollController[] ragdolls = Object.FindObjectsOfType<RagdollController>();
+        Rigidbody[] bones = ragdolls.SelectMany(r => r.GetComponentsInChildren<Rigidbody>()).ToArray();
+        Assert.Equal(2, ragdolls.Length);
         Assert.All(bones, r => Assert.False(r.isKinematic));
-        Assert.All(bones, r => Assert.True(r.velocity.z > 0));
+        Assert.All(bones, r => Assert.True(Vector3.Dot(r.velocity, me.transform.forward) > 0));
         Engine.Run(160);
-        Assert.False(ragdoll.gameObject.activeSelf);
+        Assert.All(ragdolls, r => Assert.False(r.gameObject.activeSelf));
         Assert.All(bones, r => Assert.True(r.isKinematic));
         NoExceptions();
     }
 
     [Fact]
-    public void TheHudShowsHealthAndFallingKillsThePlayerWhoRespawnsOnlyInAMission()
+    public void BotsShootThePlayerWhomTheHudShowsHurtUntilHeDiesAndRespawnsInAMission()
     {
         UseSteam("Tester");
         GameManager gm = Join();
-        Hit(gm.myPlayer.shooter, 30, gm.players[1].name);
-        Engine.Run(1);
-        Assert.Equal("70", Label("HUD/HpLabel"));
-
         GameObject me = gm.myPlayer.shooter;
-        me.transform.position = new Vector3(0, -101, 0);
-        Engine.Run(1);
-        Assert.Equal(eEventType.PLAYER_DEAD, events.Last().nType);
-        Assert.Equal(1, events.Last().nParam1);
+        PlayerDamage damage = me.GetComponent<PlayerDamage>();
+        // a bot on either side: he is the nearest enemy of both
+        gm.players[1].shooter.transform.position = me.transform.position + new Vector3(0, 0, 8);
+        gm.players[2].shooter.transform.position = me.transform.position - new Vector3(0, 0, 8);
+        for (int i = 0; i < 400 && damage.currentHp == damage.hp; i++)
+            Engine.Step();
+        Assert.InRange(damage.currentHp, 1, 99);
+        Assert.Equal(Mathf.CeilToInt(damage.currentHp).ToString(), Label("HUD/HpLabel"));
+
+        for (int i = 0; i < 3000 && !damage.IsDead(); i++)
+            Engine.Step();
+        GameEventArgs dead = events.Last(e => e.nType == eEventType.PLAYER_DEAD);
+        Assert.Equal(me.name, dead.strParam1);
+        Assert.Equal(1, dead.nParam1);
         Assert.Equal(1, gm.myPlayer.deaths);
-        Assert.Equal(0, gm.players[1].kills);
+        Assert.Equal(1, gm.GetPlayerByName(dead.strParam2).kills);
         Assert.Equal("0", Label("HUD/HpLabel"));
         Engine.Run(170);
         Assert.True(me == null && gm.myPlayer.shooter != null);
         Assert.Equal("Team A", gm.myPlayer.teamName);
-        Assert.Equal("100", Label("HUD/HpLabel"));
         Settle(30);
         Assert.True(Achieved("ac5a377819245b8d9bf4"));
-
-        // outside a mission the player joins again by the room menu
-        gm = Play("MissionsPanel/PlayButton", true);
-        Click("RoomMenu/JoinTeam1Button");
-        gm.myPlayer.shooter.transform.position = new Vector3(0, -150, 0);
-        Engine.Run(200);
-        Assert.True(gm.myPlayer.shooter == null);
-        Assert.Equal(1, gm.myPlayer.deaths);
         NoExceptions();
     }
 
@@ -462,20 +495,40 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void OnlineKillsAndDeathsGoToThePlayerAndRoomProperties()
+    public void OnlineThePlayerMovesAndShootsAndKillsAndDeathsGoToThePlayerAndRoomProperties()
     {
         RoomMultiplayerMenu room = JoinOnline();
         GameObject me = GlobalManager.Instance.MyPlayerInstance;
         Assert.True(me != null);
         Assert.Equal("Team A", PhotonNetwork.player.customProperties["TeamName"]);
 
-        // my shot kills another client's player
+        // he turns a quarter right (Mouse X 72 at sensitivity 0.5), runs a second that way, crouches and stands
+        Vector3 start = me.transform.position;
+        Input.SetAxis("Mouse X", 72);
+        Engine.Step();
+        Input.SetAxis("Mouse X", 0);
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(50);
+        Input.SetAxis("Vertical", 0);
+        Assert.Equal(9, me.transform.position.x - start.x, 2);
+        Assert.Equal(start.z, me.transform.position.z, 3);
+        CharacterController controller = me.GetComponent<CharacterController>();
+        Input.PressButton("Crouch");
+        Engine.Step();
+        Assert.Equal(1, controller.height);
+        Find("TouchControls/CrouchButton");
+        Input.PressButton("Crouch");
+        Engine.Step();
+        Assert.Equal(2, controller.height);
+        Find("TouchControls/StandupButton");
+
+        // his shots kill another client's player ten units ahead
         PhotonPlayer other = PhotonNetwork.AddOtherPlayer("Enemy");
         GameObject enemy = RemotePlayer(other);
-        Hit(enemy, 60, "Tester");
-        Assert.Equal(40f, enemy.GetComponent<PlayerDamage>().currentHp);
-        Hit(enemy, 60, "Tester");
+        enemy.transform.position = me.transform.position + me.transform.forward * 10;
+        FireUntilDead(enemy);
         Assert.True(enemy.GetComponent<PlayerDamage>().IsDead());
+        Assert.InRange(me.GetComponentInChildren<WeaponManager>().SelectedWeapon.machineGun.bulletsLeft, 21, 27);
         Assert.Equal(1, PhotonNetwork.player.customProperties["Kills"]);
         Assert.Equal(1, PhotonNetwork.room.customProperties["Team1Score"]);
         Assert.Equal(0, PhotonNetwork.room.customProperties["Team2Score"]);

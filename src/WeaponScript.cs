@@ -134,17 +134,16 @@ public class WeaponScript : MonoBehaviour
 
     /// <summary>
     /// One shot along direction from the aim that holds the weapon manager (the player's camera, a bot's hands),
-    /// as far as 300 units; the shooter's own colliders and triggers that are no hit box (ladders, pick-ups) don't
-    /// stop it. A player's hit box that it meets takes its maxDamage times DamageFactor, if the shooter's faction
-    /// may hit him. A grenade launcher's round bursts where it meets anything instead: every such player within
-    /// 5 units takes 100 times DamageFactor as "Explosion".
+    /// as far as 300 units; the shooter's own colliders don't stop it. A player's hit box that it meets takes its
+    /// maxDamage times DamageFactor, if the shooter's faction may hit him. A grenade launcher's round bursts where
+    /// it meets anything instead: every such player within 5 units takes 100 times DamageFactor as "Explosion".
     /// </summary>
     public void Shoot(Vector3 direction)
     {
         GetComponent<WeaponAnimation>().Fire();
         RaycastHit hit;
         Vector3 origin = transform.parent.parent.position;
-        while (Physics.Raycast(origin, direction, out hit, 300) && (hit.transform.root == transform.root || (hit.collider.isTrigger && hit.collider.GetComponent<HitBox>() == null)))
+        while (Physics.Raycast(origin, direction, out hit, 300) && hit.transform.root == transform.root)
             origin = hit.point + direction.normalized * 0.01f;
         if (hit.collider == null)
             return;

@@ -502,7 +502,10 @@ public class MatchTests : GameTest
         Assert.True(me != null);
         Assert.Equal("Team A", PhotonNetwork.player.customProperties["TeamName"]);
 
-        // he turns a quarter right (Mouse X 72 at sensitivity 0.5), runs a second that way, crouches and stands
+        // he turns a quarter right (Mouse X 72 at sensitivity 0.5), runs a second that way, crouches and stands;
+        // another client's player stays where that client puts him
+        PhotonPlayer other = PhotonNetwork.AddOtherPlayer("Enemy");
+        GameObject enemy = RemotePlayer(other);
         Vector3 start = me.transform.position;
         Input.SetAxis("Mouse X", 72);
         Engine.Step();
@@ -512,6 +515,7 @@ public class MatchTests : GameTest
         Input.SetAxis("Vertical", 0);
         Assert.Equal(9, me.transform.position.x - start.x, 2);
         Assert.Equal(start.z, me.transform.position.z, 3);
+        Assert.Equal(Scenes.TeamBSpawns[0], enemy.transform.position);
         CharacterController controller = me.GetComponent<CharacterController>();
         Input.PressButton("Crouch");
         Engine.Step();
@@ -522,9 +526,7 @@ public class MatchTests : GameTest
         Assert.Equal(2, controller.height);
         Find("TouchControls/StandupButton");
 
-        // his shots kill another client's player ten units ahead
-        PhotonPlayer other = PhotonNetwork.AddOtherPlayer("Enemy");
-        GameObject enemy = RemotePlayer(other);
+        // his shots kill that player ten units ahead
         enemy.transform.position = me.transform.position + me.transform.forward * 10;
         FireUntilDead(enemy);
         Assert.True(enemy.GetComponent<PlayerDamage>().IsDead());

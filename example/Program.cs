@@ -9,10 +9,15 @@ using UnityEngine;
 ///   click Parent/Button              clicks that button (NGUI click, or OnClick by message)
 ///   set Parent/Widget value          sets a slider (0..1), toggle (true/false), input (text, then submit) or popup list
 ///   key Name                         presses a key for one frame (escape, 1, 2, ...)
-///   frames N                         runs N frames
+///   axis Name value                  sets a Unity axis until set again (Vertical, Horizontal, Mouse X, Mouse Y, ...)
+///   button Name down|up|press        holds, lets go, or presses for one frame a Unity button (Fire, Jump, Pickup, ...)
+///   touch Name                       puts a finger on that touch-control button for the line's frames, then lifts it
+///   swipe dx dy                      swipes a finger across the screen by dx, dy for the line's frames
+///   frames N                         runs N frames with what is held
 ///   room Name Map Mode Players Max   adds another player's room to the Photon stand-in
 ///   quit                             ends
-/// After each line it runs frames and prints the screen: the active panel and its labels.
+/// After each line it runs frames and prints the screen: the active panel and its labels; in a map the
+/// labels, buttons and players (the local player's held weapon with its rounds, position and facing).
 /// </summary>
 public static class Program
 {
@@ -51,7 +56,7 @@ public static class Program
     // Commands
 
     /// <summary>Runs one input line; false when nothing happened (the reason is printed).</summary>
-    static bool RunCommand(string line)
+    public static bool RunCommand(string line)
     {
         string command = line;
         string rest = string.Empty;
@@ -83,6 +88,20 @@ public static class Program
             Input.PressKey(rest);
             Settle(FramesPerLine);
             return true;
+        case "axis":
+            if (!Axis(rest))
+                return false;
+            Settle(FramesPerLine);
+            return true;
+        case "button":
+            if (!Button(rest))
+                return false;
+            Settle(FramesPerLine);
+            return true;
+        case "touch":
+            return Touch(rest);
+        case "swipe":
+            return Swipe(rest);
         case "frames":
             int frames;
             if (!int.TryParse(rest, out frames) || frames < 0)
@@ -95,7 +114,7 @@ public static class Program
         case "room":
             return AddRoom(rest);
         default:
-            Console.WriteLine("unknown input; use: click Parent/Button | set Parent/Widget value | key Name | frames N | room Name Map Mode Players Max | quit");
+            Console.WriteLine("unknown input; use: click Parent/Button | set Parent/Widget value | key Name | axis Name value | button Name down|up|press | touch Name | swipe dx dy | frames N | room Name Map Mode Players Max | quit");
             return false;
         }
     }
@@ -173,6 +192,73 @@ public static class Program
         }
         Console.WriteLine(path + " is no slider, toggle, input or popup list");
         return false;
+    }
+
+    /// <summary>axis Name value: the name may hold spaces ("Mouse X"), the value is the last word.</summary>
+    static bool Axis(string rest)
+    {
+        int space = rest.LastIndexOf(' ');
+        float value;
+        if (space <= 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+        {
+            Console.WriteLine("usage: axis Name value");
+            return false;
+        }
+        Input.SetAxis(rest.Substring(0, space), value);
+        return true;
+    }
+
+    static bool Button(string rest)
+    {
+        int space = rest.LastIndexOf(' ');
+        string name = space > 0 ? rest.Substring(0, space) : string.Empty;
+        string action = space > 0 ? rest.Substring(space + 1) : string.Empty;
+        if (action == "down" || action == "up")
+            Input.SetButton(name, action == "down");
+        else if (action == "press")
+            Input.PressButton(name);
+        else
+        {
+            Console.WriteLine("usage: button Name down|up|press");
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>A finger on the touch-control button for the line's frames (EasyButton's down and up with its name).</summary>
+    static bool Touch(string path)
+    {
+        GameObject go = FindActive(path);
+        if (go == null || go.GetComponent<EasyButton>() == null)
+        {
+            Console.WriteLine("no active touch button " + path);
+            return false;
+        }
+        EasyButton.HostPress(go.name);
+        Settle(FramesPerLine);
+        EasyButton.HostRelease(go.name);
+        return true;
+    }
+
+    /// <summary>A finger put down mid-screen, moved by dx, dy, held for the line's frames and lifted.</summary>
+    static bool Swipe(string rest)
+    {
+        string[] parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        float dx, dy;
+        if (parts.Length != 2 || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+            || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+        {
+            Console.WriteLine("usage: swipe dx dy");
+            return false;
+        }
+        Gesture gesture = new Gesture { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
+        EasyTouch.FeedSwipeStart(gesture);
+        gesture.deltaPosition = new Vector2(dx, dy);
+        gesture.position += gesture.deltaPosition;
+        EasyTouch.FeedSwipe(gesture);
+        Settle(FramesPerLine);
+        EasyTouch.FeedSwipeEnd(gesture);
+        return true;
     }
 
     static bool AddRoom(string rest)
@@ -436,7 +522,7 @@ public static class Program
             if (!string.IsNullOrEmpty(player.teamName))
                 line.Append(", team " + player.teamName);
             line.Append(", kills " + player.kills + ", deaths " + player.deaths);
-            line.Append(ShooterState(player.shooter));
+            line.Append(ShooterState(player.shooter, player == gameManager.myPlayer));
             Console.WriteLine(line);
         }
     }
@@ -454,11 +540,12 @@ public static class Program
         {
             Console.WriteLine("player: " + me.name + " (you), team " + me.customProperties["TeamName"]
                 + ", kills " + me.customProperties["Kills"] + ", deaths " + me.customProperties["Deaths"]
-                + ShooterState(global.MyPlayerInstance));
+                + ShooterState(global.MyPlayerInstance, true));
         }
     }
 
-    static string ShooterState(GameObject shooter)
+    /// <summary>Health, held weapon, position; for the local player also the weapon's rounds and his facing.</summary>
+    static string ShooterState(GameObject shooter, bool you)
     {
         if (shooter == null)
             return ", not spawned";
@@ -471,11 +558,31 @@ public static class Program
         {
             List<WeaponScript> available = weapons.GetAvailableWeapons();
             if (available != null && weapons.index >= 0 && weapons.index < available.Count)
+            {
                 text.Append(", weapon " + available[weapons.index].name);
+                if (you)
+                    text.Append(", rounds " + Rounds(available[weapons.index]));
+            }
         }
         Vector3 p = shooter.transform.position;
         text.Append(string.Format(CultureInfo.InvariantCulture, ", at ({0:0.#}, {1:0.#}, {2:0.#})", p.x, p.y, p.z));
+        if (you)
+            text.Append(string.Format(CultureInfo.InvariantCulture, ", facing {0:0}", shooter.transform.eulerAngles.y));
         return text.ToString();
+    }
+
+    /// <summary>A magazine weapon's "magazine/spare" rounds; a launcher's single rounds.</summary>
+    static string Rounds(WeaponScript weapon)
+    {
+        switch (weapon.GunType)
+        {
+        case WeaponScript.gunType.SHOTGUN:
+            return weapon.ShotGun.bulletsLeft + "/" + weapon.ShotGun.clips;
+        case WeaponScript.gunType.GRENADE_LAUNCHER:
+            return weapon.grenadeLauncher.ammoCount.ToString();
+        default:
+            return weapon.machineGun.bulletsLeft + "/" + weapon.machineGun.clips;
+        }
     }
 
     static bool IsBelow(Transform t, Transform root)

@@ -69,7 +69,7 @@ public static partial class Scenes
         // the room menu: join buttons and the help shown once the player has joined
         GameObject roomMenu = Obj("RoomMenu");
         GameObject helper = Obj("Helper", roomMenu, false);
-        Label(helper, "HelpLabel", "WASD move, mouse look, 1-9 weapons, F pick up");
+        Label(helper, "HelpLabel", "axis Vertical/Horizontal move, Mouse X/Y look; button Fire, Aim, Reload, Jump, Crouch, Pickup; key 1-9, Mouse ScrollWheel or touch ChangeButton: weapons");
         Label(roomMenu, "MapLabel", GameUtils.GetDisplayNameOfLevel(mapName));
         roomMenu.AddComponent<WhoKilledWho>();
 

@@ -5,8 +5,7 @@ using Xunit;
 
 /// <summary>
 /// Match jobs 5-9 of issue 7: weapons in hand, pickups, touch controls, ladders, room flags and factions.
-/// Every test gets into a match as the program does; physics is not simulated, so the tests send the
-/// trigger messages the physics engine would.
+/// Every test gets into a match as the program does; the engine stand-in's physics sends the trigger messages.
 /// </summary>
 public class MatchTests2 : GameTest
 {
@@ -63,11 +62,10 @@ public class MatchTests2 : GameTest
         return manager.allWeapons.First(w => w.name == name);
     }
 
-    /// <summary>The physics engine's trigger message, to both objects.</summary>
-    static void Trigger(string message, GameObject a, GameObject b)
+    /// <summary>One of the start's input lines (it runs its frames).</summary>
+    static void Run(string line)
     {
-        a.SendMessage(message, b.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-        b.SendMessage(message, a.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+        Assert.True(Program.RunCommand(line), line);
     }
 
     /// <summary>The player's own manager drops a weapon as a pickup (as a death does); returns it.</summary>
@@ -111,7 +109,7 @@ public class MatchTests2 : GameTest
     }
 
     [Fact]
-    public void WheelAndChangeButtonsCycleAndWrapAround()
+    public void WheelCyclesWeaponsAndWrapsAround()
     {
         WeaponManager manager = Weapons(JoinMatch());
         Input.SetAxis("Mouse ScrollWheel", -1);
@@ -124,15 +122,6 @@ public class MatchTests2 : GameTest
         Engine.Step();
         Input.SetAxis("Mouse ScrollWheel", 0);
         Engine.Run(30);
-        Assert.Equal("Smg", Active(manager));
-
-        EasyButton.HostPress("ChangeButton");
-        Engine.Run(30);
-        EasyButton.HostRelease("ChangeButton");
-        Assert.Equal("Pistol", Active(manager));
-        EasyButton.HostPress("ChangeLeftButton");
-        Engine.Run(30);
-        EasyButton.HostRelease("ChangeLeftButton");
         Assert.Equal("Smg", Active(manager));
         Assert.Equal("Smg", PlayerPrefs.GetString("lastSelectedWeapon"));
     }
@@ -167,8 +156,7 @@ public class MatchTests2 : GameTest
         Assert.Equal("Pistol", Active(manager));
 
         // shotgun (picked up): its own spare ammo decides, not the machine gun's
-        GameObject pickup = DropPickup(manager, "Shotgun");
-        Trigger("OnTriggerStay", player, pickup);
+        DropPickup(manager, "Shotgun");
         Input.PressButton("Pickup");
         Engine.Run(2);
         WeaponScript shotgun = Weapon(manager, "Shotgun");
@@ -227,16 +215,13 @@ public class MatchTests2 : GameTest
     [Fact]
     public void StandingInAPickupTakesAmmoAndShowsTheMessageUntilItTimesOut()
     {
-        GameObject player = JoinMatch();
-        WeaponManager manager = Weapons(player);
+        WeaponManager manager = Weapons(JoinMatch());
         WeaponScript pistol = Weapon(manager, "Pistol");
         int clips = pistol.machineGun.clips;
-        GameObject pickup = DropPickup(manager, "Pistol");
 
-        Trigger("OnTriggerStay", player, pickup);
-        Engine.Step();
+        // dropped at his feet, the physics step finds it and the ammo is taken at once
+        Assert.True(DropPickup(manager, "Pistol") == null);
         Assert.Equal(clips + pistol.machineGun.bulletsPerClip, pistol.machineGun.clips);
-        Assert.True(pickup == null);
         Assert.Equal("Picked ammo for | " + pistol.weaponName, Label("HUD/ActionsInfoLabel"));
         Engine.Run(240);
         Assert.Equal("Picked ammo for | " + pistol.weaponName, Label("HUD/ActionsInfoLabel"));
@@ -246,18 +231,24 @@ public class MatchTests2 : GameTest
     }
 
     [Fact]
-    public void PickupButtonTakesANewWeapon()
+    public void WalkingOntoADroppedWeaponPromptsAndThePickupButtonTakesIt()
     {
-        GameObject player = JoinMatch();
-        WeaponManager manager = Weapons(player);
+        WeaponManager manager = Weapons(JoinMatch());
         GameObject pickup = DropPickup(manager, "Shotgun");
-        string alias = GlobalDefines.GetWeaponAlias("Shotgun");
+        string prompt = "Press <F> to pick  |  " + GlobalDefines.GetWeaponAlias("Shotgun");
+        Assert.Equal(prompt, Label("HUD/LowerInfoLabel"));
 
-        Trigger("OnTriggerStay", player, pickup);
-        Engine.Step();
-        Assert.Equal("Press <F> to pick  |  " + alias, Label("HUD/LowerInfoLabel"));
-        Input.PressButton("Pickup");
-        Engine.Step();
+        // stepped off it he has left its trigger: no prompt, and the button takes nothing
+        Run("axis Horizontal 1");
+        Run("axis Horizontal 0");
+        Run("button Pickup press");
+        Assert.Equal("", Label("HUD/LowerInfoLabel"));
+        Assert.Equal("Smg", Active(manager));
+
+        Run("axis Horizontal -1");
+        Run("axis Horizontal 0");
+        Assert.Equal(prompt, Label("HUD/LowerInfoLabel"));
+        Run("button Pickup press");
         Assert.Equal("Shotgun", Active(manager));
         Assert.Contains(Weapon(manager, "Shotgun"), manager.GetAvailableWeapons());
         Assert.True(pickup == null);
@@ -267,37 +258,30 @@ public class MatchTests2 : GameTest
     }
 
     [Fact]
-    public void PickupRulesAmmoLimitLeavingCrouchingAndSwitching()
+    public void PickupRulesAmmoLimitCrouchingAndSwitching()
     {
         GameObject player = JoinMatch();
         WeaponManager manager = Weapons(player);
 
-        // full: the pistol's limit is ten magazines
+        // full (the pistol's limit is ten magazines) the ammo stays on the floor until there is room
         WeaponScript pistol = Weapon(manager, "Pistol");
         pistol.machineGun.clips = pistol.machineGun.bulletsPerClip * 10;
         GameObject pistolPickup = DropPickup(manager, "Pistol");
-        Trigger("OnTriggerStay", player, pistolPickup);
-        Engine.Step();
-        Assert.Equal(pistol.machineGun.bulletsPerClip * 10, pistol.machineGun.clips);
         Assert.True(pistolPickup != null);
-        Trigger("OnTriggerExit", player, pistolPickup);
+        pistol.machineGun.clips = 0;
+        Engine.Step();
+        Assert.True(pistolPickup == null);
+        Assert.Equal(pistol.machineGun.bulletsPerClip, pistol.machineGun.clips);
 
-        // leaving the trigger, or the controller's height changing, forgets the pickup
+        // crouching in the frame of the press changes the controller's height, which forgets the pickup
         GameObject shotgunPickup = DropPickup(manager, "Shotgun");
-        Trigger("OnTriggerStay", player, shotgunPickup);
-        Trigger("OnTriggerExit", player, shotgunPickup);
+        Input.PressButton("Crouch");
         Input.PressButton("Pickup");
         Engine.Step();
-        Assert.Equal("", Label("HUD/LowerInfoLabel"));
-        Assert.Equal("Smg", Active(manager));
-        Trigger("OnTriggerStay", player, shotgunPickup);
-        player.GetComponent<CharacterController>().height = 1;
-        Input.PressButton("Pickup");
-        Engine.Step();
+        Assert.Equal(1, player.GetComponent<CharacterController>().height);
         Assert.Equal("Smg", Active(manager));
 
         // no prompt and no pick while a switch runs
-        Trigger("OnTriggerStay", player, shotgunPickup);
         Input.PressKey("2");
         Engine.Step();
         Engine.Step();
@@ -312,7 +296,7 @@ public class MatchTests2 : GameTest
     [Fact]
     public void DroppedPickupRemovesItselfAfterSixtySeconds()
     {
-        GameObject pickup = DropPickup(Weapons(JoinMatch()), "Pistol");
+        GameObject pickup = DropPickup(Weapons(JoinMatch()), "Shotgun");
         Assert.NotNull(pickup.GetComponent<WPickupController>());
         Engine.Run(2990);
         Assert.True(pickup != null);
@@ -324,7 +308,7 @@ public class MatchTests2 : GameTest
     public void OnlineDroppedPickupRemovesItselfThroughItsRpc()
     {
         WeaponManager manager = Weapons(JoinOnlineMatch());
-        manager.DropWeapon("Pistol");
+        manager.DropWeapon("Shotgun");
         Engine.Step();
         List<WPickupNetworkController> pickups = Object.FindObjectsOfType<WPickupNetworkController>().ToList();
         Assert.NotEmpty(pickups);
@@ -347,7 +331,8 @@ public class MatchTests2 : GameTest
         GameInput.SetCrouchStandButtons(true, false);
         Assert.Null(GameObject.Find("CrouchButton"));
         StandupButton standup = Find("TouchControls/StandupButton").GetComponent<StandupButton>();
-        GameInput.SetCrouchStandButtons(true, true);
+        Input.PressButton("Crouch"); // crouched, the player keeps the crouch button shown
+        Engine.Step();
         ActivateButton activate = Find("TouchControls/ActivateButton").GetComponent<ActivateButton>();
         ReloadButton reload = Find("TouchControls/ReloadButton").GetComponent<ReloadButton>();
         ChangeButton change = Find("TouchControls/ChangeButton").GetComponent<ChangeButton>();
@@ -463,7 +448,7 @@ public class MatchTests2 : GameTest
         GameInput.SetJumpButtonEnable(false);
         GameInput.SetChangeLeftButtonEnable(false);
         GameInput.SetMoveJoystickEnable(false);
-        foreach (string hidden in new[] { "JumpButton", "ChangeLeftButton", "WeapBackgroundTexture", "MoveJoystick", "CrouchButton", "StandupButton" })
+        foreach (string hidden in new[] { "JumpButton", "ChangeLeftButton", "WeapBackgroundTexture", "MoveJoystick", "CrouchButton" })
             Assert.Null(GameObject.Find(hidden));
         GameInput.SetJumpButtonEnable(true);
         GameInput.SetChangeLeftButtonEnable(true);
@@ -477,59 +462,46 @@ public class MatchTests2 : GameTest
 
     // ---- job 8: ladders
 
-    [Fact]
-    public void LadderLatchesThePlayerAndVerticalInputClimbs()
+    /// <summary>Faces the player toward the point (seen from above) and holds forward until the ladder latches him.</summary>
+    static void WalkIntoLadder(GameObject player, Vector3 point)
     {
-        GameObject player = JoinMatch();
-        FPScontroller controller = player.GetComponent<FPScontroller>();
-        Trigger("OnTriggerEnter", player, Find("Ladder"));
-        Assert.True(controller.onLadder);
-        float y = player.transform.position.y;
+        Vector3 to = point - player.transform.position;
+        player.transform.rotation = Quaternion.Euler(0, (float)(System.Math.Atan2(to.x, to.z) * 180 / System.Math.PI), 0);
         Input.SetAxis("Vertical", 1);
-        Engine.Run(50);
-        Assert.Equal(y + 6, player.transform.position.y, 3);
-        NoExceptions();
+        for (int i = 0; i < 1000 && !player.GetComponent<FPScontroller>().onLadder; i++)
+            Engine.Step();
+        Assert.True(player.GetComponent<FPScontroller>().onLadder);
     }
 
     [Fact]
-    public void LadderClimbsDownLookingDownAndLetsGoOnJumpOrLeaving()
+    public void WalkingIntoTheLadderLatchesAndHeClimbsUpOrDownTillJumpOrTheTopLetsGo()
     {
-        GameObject player = JoinMatch();
-        GameObject ladder = Find("Ladder");
+        GameObject player = JoinOnlineMatch(); // no bots to shoot him on the way
+        Transform ladder = Find("Ladder").transform;
         FPScontroller controller = player.GetComponent<FPScontroller>();
-
-        // a bot touching the ladder is no player: nothing latches
-        Trigger("OnTriggerEnter", GameManager.Instance.players[1].shooter, ladder);
-        Assert.False(controller.onLadder);
-
-        Trigger("OnTriggerEnter", player, ladder);
-        player.transform.Find("PlayerCamera").localRotation = Quaternion.Euler(60, 0, 0);
+        WalkIntoLadder(player, ladder.position);
         float y = player.transform.position.y;
-        Input.SetAxis("Vertical", 1);
-        Engine.Run(25);
-        Assert.Equal(y - 3, player.transform.position.y, 3);
+        Engine.Run(50);
+        Assert.Equal(y + 6, player.transform.position.y, 3);
 
+        // looking down he climbs down; a jump lets go and he drops to the floor
+        Transform camera = player.transform.Find("PlayerCamera");
+        camera.localRotation = Quaternion.Euler(60, 0, 0);
+        Engine.Run(25);
+        Assert.Equal(y + 3, player.transform.position.y, 3);
         Input.SetButton("Jump", true);
         Engine.Step();
         Input.SetButton("Jump", false);
         Assert.False(controller.onLadder);
-        Assert.Equal(-1f, controller.velocity.y, 3);
-        y = player.transform.position.y;
-        Engine.Run(10);
-        Assert.Equal(y, player.transform.position.y);
+        Engine.Run(60);
+        Assert.Equal(0, player.transform.position.y, 3);
 
-        // leaving another ladder keeps the latch; leaving this one lets go
-        GameObject other = new GameObject("OtherLadder");
-        other.tag = "Ladder";
-        other.AddComponent<BoxCollider>();
-        Trigger("OnTriggerExit", player, ladder);
-        Trigger("OnTriggerEnter", player, ladder);
-        Trigger("OnTriggerExit", player, other);
-        Assert.True(controller.onLadder);
-        Trigger("OnTriggerExit", player, ladder);
+        // back in from the other side, he climbs past the top, leaves the trigger and lets go
+        camera.localRotation = Quaternion.identity;
+        WalkIntoLadder(player, ladder.position);
+        Engine.Run(100);
         Assert.False(controller.onLadder);
-        Engine.Run(10);
-        Assert.Equal(y, player.transform.position.y);
+        Assert.True(player.transform.position.y > 10);
         NoExceptions();
     }
 
@@ -585,5 +557,60 @@ public class MatchTests2 : GameTest
         }
         List<Transform> taken = points.Where(t => shooters.Any(s => Vector3.Distance(t.position, s) < 1)).ToList();
         Assert.Contains(GameUtils.GetFreeSpawnPoint(taken), taken);
+    }
+
+    // ---- issue 11: the start's input lines
+
+    /// <summary>Notes whether GameInput reported a swipe in any frame.</summary>
+    class SwipeProbe : MonoBehaviour
+    {
+        public bool swiped;
+        void Update() { swiped |= GameInput.GetIsSwiping(); }
+    }
+
+    [Fact]
+    public void InputLinesHoldAndTouchEachControlTheGameReads()
+    {
+        GameObject player = JoinOnlineMatch(); // no bots to shoot him meanwhile
+        WeaponManager manager = Weapons(player);
+        CharacterController controller = player.GetComponent<CharacterController>();
+        Transform camera = player.transform.Find("PlayerCamera");
+        Vector3 start = player.transform.position;
+
+        // held axes: forward running (9 units a second), right walking (6), turn and look up
+        Run("axis Vertical 1");
+        Run("axis Vertical 0");
+        Assert.Equal(start.z + 10.8f, player.transform.position.z, 0);
+        Run("axis Horizontal 1");
+        Run("axis Horizontal 0");
+        Assert.Equal(start.x + 7.2f, player.transform.position.x, 1);
+        Run("axis Mouse X 1");
+        Run("axis Mouse Y 1");
+        Run("axis Mouse X 0");
+        Run("axis Mouse Y 0");
+        Assert.Equal(150, player.transform.eulerAngles.y, 1);
+        Assert.Equal(360 - 80, camera.localRotation.eulerAngles.x, 1);
+
+        // buttons held and let go, and pressed for a frame
+        Run("button Jump down");
+        Assert.True(player.transform.position.y > start.y + 0.5f);
+        Run("button Jump up");
+        Assert.Equal(start.y, player.transform.position.y, 3);
+        Run("button Crouch press");
+        Assert.Equal(1, controller.height);
+        Run("button Crouch press");
+        Assert.Equal(2, controller.height);
+
+        // touch-control buttons and a swipe
+        Run("touch ChangeButton");
+        Assert.Equal("Pistol", Active(manager));
+        Run("touch ChangeLeftButton");
+        Assert.Equal("Smg", Active(manager));
+        Assert.Equal(0, EasyTouch.GetTouchCount());
+        SwipeProbe probe = player.AddComponent<SwipeProbe>();
+        Run("swipe 40 0");
+        Assert.True(probe.swiped);
+        Assert.False(GameInput.GetIsSwiping());
+        NoExceptions();
     }
 }

@@ -565,10 +565,16 @@ public static class Program
             }
         }
         Vector3 p = shooter.transform.position;
-        text.Append(string.Format(CultureInfo.InvariantCulture, ", at ({0:0.#}, {1:0.#}, {2:0.#})", p.x, p.y, p.z));
+        text.Append(string.Format(CultureInfo.InvariantCulture, ", at ({0:0.#}, {1:0.#}, {2:0.#})", Tenths(p.x), Tenths(p.y), Tenths(p.z)));
         if (you)
             text.Append(string.Format(CultureInfo.InvariantCulture, ", facing {0:0}", shooter.transform.eulerAngles.y));
         return text.ToString();
+    }
+
+    /// <summary>v rounded to tenths, a rounded -0 made 0.</summary>
+    static double Tenths(float v)
+    {
+        return Math.Round(v, 1) + 0.0;
     }
 
     /// <summary>A magazine weapon's "magazine/spare" rounds; a launcher's single rounds.</summary>

@@ -43,6 +43,8 @@ public class MatchTests2 : GameTest
         for (int i = 0; i < 600 && Engine.LoadedScene != map; i++)
             Engine.Step();
         Assert.Equal(map, Engine.LoadedScene);
+        foreach (AIController bot in Object.FindObjectsOfType<AIController>()) // the bots hold their fire: these jobs are the player's own
+            bot.enabled = false;
         Settle(10);
         Click("RoomMenu/JoinTeam1Button");
     }
@@ -600,6 +602,14 @@ public class MatchTests2 : GameTest
         Assert.Equal(1, controller.height);
         Run("button Crouch press");
         Assert.Equal(2, controller.height);
+        WeaponScript.Magazine smg = Weapon(manager, "Smg").machineGun;
+        Run("button Fire down");
+        Run("button Fire up");
+        int left = smg.bulletsLeft, spare = smg.clips;
+        Assert.InRange(left, 1, smg.bulletsPerClip - 2);
+        Run("button Reload press");
+        Assert.Equal(smg.bulletsPerClip, smg.bulletsLeft);
+        Assert.Equal(spare - (smg.bulletsPerClip - left), smg.clips);
 
         // touch-control buttons and a swipe
         Run("touch ChangeButton");

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -92,7 +93,7 @@ public class WeaponScript : MonoBehaviour
 
     /// <summary>
     /// The local player's drawn weapon (under a player whose FPScontroller runs): the reload input or an empty
-    /// magazine reloads from clips in 2 s; while fire is held it shoots every 0.5 - 0.4 * FireRateFactor seconds,
+    /// magazine reloads from clips; while fire is held it shoots every 0.5 - 0.4 * FireRateFactor seconds,
     /// spending a round, along the camera's forward spread by up to (1 - AccuracyFactor) * 0.05 (0.02 aiming).
     /// </summary>
     void Update()
@@ -102,13 +103,10 @@ public class WeaponScript : MonoBehaviour
             return;
         bool launcher = GunType == gunType.GRENADE_LAUNCHER;
         Magazine magazine = (GunType == gunType.SHOTGUN) ? ShotGun : machineGun;
-        if (!launcher && magazine.clips > 0 && magazine.bulletsLeft < magazine.bulletsPerClip && (GameInput.GetReloadDown() || magazine.bulletsLeft == 0))
+        if (!launcher && magazine.clips > 0 && magazine.bulletsLeft < magazine.bulletsPerClip && (GameInput.GetReloadDown() || magazine.bulletsLeft == 0) && Time.time >= nextShotTime)
         {
-            int rounds = Mathf.Min(magazine.bulletsPerClip - magazine.bulletsLeft, magazine.clips);
-            magazine.bulletsLeft += rounds;
-            magazine.clips -= rounds;
             nextShotTime = Time.time + 2;
-            GetComponent<WeaponAnimation>().Reloading(2);
+            StartCoroutine(Reload(magazine));
         }
         else if (GameInput.GetActivatePressed() && Time.time >= nextShotTime && (launcher ? grenadeLauncher.ammoCount : magazine.bulletsLeft) > 0)
         {
@@ -123,18 +121,29 @@ public class WeaponScript : MonoBehaviour
     }
 
     /// <summary>
+    /// Plays the reload over 2 s, then fills the magazine from clips.
+    /// </summary>
+    IEnumerator Reload(Magazine magazine)
+    {
+        GetComponent<WeaponAnimation>().Reloading(2);
+        yield return new WaitForSeconds(2);
+        int rounds = Mathf.Min(magazine.bulletsPerClip - magazine.bulletsLeft, magazine.clips);
+        magazine.bulletsLeft += rounds;
+        magazine.clips -= rounds;
+    }
+
+    /// <summary>
     /// One shot along direction from the aim that holds the weapon manager (the player's camera, a bot's hands),
-    /// as far as 300 units; the shooter's own colliders and triggers that are no hit box (ladders, pick-ups) don't
-    /// stop it. A player's hit box that it meets takes its maxDamage times DamageFactor, if the shooter's faction
-    /// may hit him. A grenade launcher's round bursts where it meets anything instead: every such player within
-    /// 5 units takes 100 times DamageFactor as "Explosion".
+    /// as far as 300 units; the shooter's own colliders don't stop it. A player's hit box that it meets takes its
+    /// maxDamage times DamageFactor, if the shooter's faction may hit him. A grenade launcher's round bursts where
+    /// it meets anything instead: every such player within 5 units takes 100 times DamageFactor as "Explosion".
     /// </summary>
     public void Shoot(Vector3 direction)
     {
         GetComponent<WeaponAnimation>().Fire();
         RaycastHit hit;
         Vector3 origin = transform.parent.parent.position;
-        while (Physics.Raycast(origin, direction, out hit, 300) && (hit.transform.root == transform.root || (hit.collider.isTrigger && hit.collider.GetComponent<HitBox>() == null)))
+        while (Physics.Raycast(origin, direction, out hit, 300) && hit.transform.root == transform.root)
             origin = hit.point + direction.normalized * 0.01f;
         if (hit.collider == null)
             return;

@@ -567,7 +567,7 @@ public static class Program
         Vector3 p = shooter.transform.position;
         text.Append(string.Format(CultureInfo.InvariantCulture, ", at ({0:0.#}, {1:0.#}, {2:0.#})", Tenths(p.x), Tenths(p.y), Tenths(p.z)));
         if (you)
-            text.Append(string.Format(CultureInfo.InvariantCulture, ", facing {0:0}", shooter.transform.eulerAngles.y));
+            text.Append(", facing " + Mathf.RoundToInt(shooter.transform.eulerAngles.y) % 360);
         return text.ToString();
     }
 

@@ -40,9 +40,18 @@ public class MatchEndTests : GameTest
         Click("RoomMenu/JoinTeam1Button");
     }
 
-    static void Kill(GameObject victim, string shooter)
+    /// <summary>Waits, the bots holding their fire, for a living bot, stands it before the player and shoots it dead.</summary>
+    static void ShootABot(GameManager gm)
     {
-        victim.GetComponent<PlayerDamage>().TotalDamage(500, shooter, "Smg", "Body", victim.transform.position);
+        GameManager.Player bot = null;
+        for (int i = 0; i < 600 && bot == null; i++)
+        {
+            Engine.Step();
+            MatchTests.StopBots();
+            bot = gm.players.FirstOrDefault(p => p != gm.myPlayer && p.shooter != null && !p.shooter.GetComponent<PlayerDamage>().IsDead());
+        }
+        MatchTests.StandInFront(bot.shooter, gm.myPlayer.shooter, 5);
+        MatchTests.FireUntilDead(bot.shooter);
     }
 
     /// <summary>The menu scene is back on its main panel.</summary>
@@ -58,7 +67,7 @@ public class MatchEndTests : GameTest
     public void EscapeLeavesAMissionToTheMenuAndSavesTheKills()
     {
         GameManager gm = PlayOffline("Mission1/PlayButton");
-        Kill(gm.players[1].shooter, gm.myPlayer.name);
+        ShootABot(gm);
         Input.PressKey("escape");
         AtTheMenu();
         Assert.Equal(-1, GameManager.missionId);
@@ -83,12 +92,10 @@ public class MatchEndTests : GameTest
         PlayerPrefs.SetInt("MaskedForcesPlayerXp", 900);
         // mission 1 at progress 1: kill 15 enemies for 300 cash and 150 XP
         GameManager gm = PlayOffline("Mission1/PlayButton");
-        for (int kills = 0; kills < 15; kills++)
+        for (int tries = 0; tries < 30 && gm.myPlayer.kills < 15; tries++)
         {
             Assert.Equal(Scenes.AllMaps[0], Engine.LoadedScene);
-            GameManager.Player bot = gm.players.First(p => p != gm.myPlayer && p.shooter != null && !p.shooter.GetComponent<PlayerDamage>().IsDead());
-            Kill(bot.shooter, gm.myPlayer.name);
-            Engine.Run(4, 1f);
+            ShootABot(gm);
         }
         AtTheMenu();
         Assert.Equal("300", Label("UpBar/CashLabel"));

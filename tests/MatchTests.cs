@@ -77,7 +77,7 @@ public class MatchTests : GameTest
     }
 
     /// <summary>Holds the fire button until the victim is dead (at most frames).</summary>
-    static void FireUntilDead(GameObject victim, int frames = 100)
+    internal static void FireUntilDead(GameObject victim, int frames = 100)
     {
         Input.SetButton("Fire", true);
         for (int i = 0; i < frames && !victim.GetComponent<PlayerDamage>().IsDead(); i++)

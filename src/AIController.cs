@@ -28,12 +28,15 @@ public class AIController : MonoBehaviour
             return;
         string faction = FactionManager.GetObjectFaction(gameObject);
         PlayerDamage target = null;
+        float nearest = 300;
         foreach (PlayerDamage player in FindObjectsOfType<PlayerDamage>())
         {
             float distance = Vector3.Distance(player.transform.position, transform.position);
-            if (player.gameObject != gameObject && !player.IsDead() && distance < 300 && GameUtils.CheckCanHit(faction, FactionManager.GetObjectFaction(player.gameObject))
-                && (target == null || distance < Vector3.Distance(target.transform.position, transform.position)))
+            if (player.gameObject != gameObject && !player.IsDead() && distance < nearest && GameUtils.CheckCanHit(faction, FactionManager.GetObjectFaction(player.gameObject)))
+            {
                 target = player;
+                nearest = distance;
+            }
         }
         if (target == null)
             return;

@@ -110,13 +110,15 @@ namespace UnityEngine
             List<Collider> live = Live();
             HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
             foreach (CharacterController cc in live.OfType<CharacterController>())
+            {
+                Vector3 minA, maxA, minB, maxB;
+                Box(cc, out minA, out maxA);
                 foreach (Collider trigger in live.Where(t => t.isTrigger && t.transform.root != cc.transform.root))
                 {
-                    Vector3 minA, maxA, minB, maxB;
-                    Box(cc, out minA, out maxA);
                     Box(trigger, out minB, out maxB);
                     if (Overlap(minA, maxA, minB, maxB)) now.Add(new KeyValuePair<Collider, Collider>(cc, trigger));
                 }
+            }
             foreach (var pair in touching.Where(p => !now.Contains(p)).ToList()) Message(pair, "OnTriggerExit");
             foreach (var pair in now)
             {

@@ -111,6 +111,13 @@ public class GlobalManager : MonoBehaviour {
 		}
     }
 
+    private void OnDestroy() {
+		AntiCheatTools.CheatDetection.CheatDetector.OnDetectMemoryModification -= OnDetectMemoryModification;
+		AntiCheatTools.CheatDetection.CheatDetector.OnDetectPreferencesForging -= OnDetectPreferencesForging;
+		AntiCheatTools.CheatDetection.CheatDetector.OnDetectSpeedModifications -= OnDetectSpeedModifications;
+		AntiCheatTools.CheatDetection.CheatDetector.OnDetectAssemblyInjections -= OnDetectAssemblyInjections;
+    }
+
     private void Update() {
         if (achievementPopupTime > 0.0f)
             achievementPopupTime -= Time.deltaTime;

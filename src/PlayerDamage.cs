@@ -242,7 +242,7 @@ public class PlayerDamage : Photon.MonoBehaviour
             }
             this.RemovePlayerColliders();
             base.StartCoroutine(this.DestroyPlayer(0.2f));
-            if (playerByName == player)
+            if (playerByName == player && player != null)
             {
                 player.deaths++;
                 this.rmmSP.gameObject.SendMessage("PlayerFellDown", player.name, SendMessageOptions.DontRequireReceiver);

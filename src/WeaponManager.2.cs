@@ -139,7 +139,8 @@ public class WeaponManager : MonoBehaviour
         WeaponScript _equippedWeaponScript0 = primaryWeapon >= 0 ? FindWeaponGO(_playerProfileWeapon0.weaponName) : null;
         if (_equippedWeaponScript0 != null)
         {
-            WeaponSetStats(_equippedWeaponScript0, _weaponInfo0.GetStatsForUpgrade(_playerProfileWeapon0.upgrade));
+            if (_weaponInfo0 != null)
+                WeaponSetStats(_equippedWeaponScript0, _weaponInfo0.GetStatsForUpgrade(_playerProfileWeapon0.upgrade));
 
             availableWeapons.Add(_equippedWeaponScript0);
         }
@@ -149,7 +150,8 @@ public class WeaponManager : MonoBehaviour
         WeaponScript _equippedWeaponScript1 = secondaryWeapon >= 0 ? FindWeaponGO(_playerProfileWeapon1.weaponName) : null;
         if (_equippedWeaponScript1 != null)
         {
-            WeaponSetStats(_equippedWeaponScript1, _weaponInfo1.GetStatsForUpgrade(_playerProfileWeapon1.upgrade));
+            if (_weaponInfo1 != null)
+                WeaponSetStats(_equippedWeaponScript1, _weaponInfo1.GetStatsForUpgrade(_playerProfileWeapon1.upgrade));
 
             availableWeapons.Add(_equippedWeaponScript1);
         }
@@ -159,7 +161,8 @@ public class WeaponManager : MonoBehaviour
         WeaponScript _equippedWeaponScript2 = knife >= 0 ? FindWeaponGO(_playerProfileWeapon2.weaponName) : null;
         if (_equippedWeaponScript2 != null)
         {
-            WeaponSetStats(_equippedWeaponScript2, _weaponInfo2.GetStatsForUpgrade(_playerProfileWeapon2.upgrade));
+            if (_weaponInfo2 != null)
+                WeaponSetStats(_equippedWeaponScript2, _weaponInfo2.GetStatsForUpgrade(_playerProfileWeapon2.upgrade));
 
             availableWeapons.Add(_equippedWeaponScript2);
         }
@@ -474,7 +477,7 @@ public class WeaponManager : MonoBehaviour
             {
                 // PhotonNetwork.Instantiate looks the prefab up by name, so it must be loadable
                 // from Resources. A local instance is also created below.
-                PhotonNetwork.Instantiate(_weaponPickup.name, allWeapons[0].transform.position, allWeapons[0].transform.rotation, 0);
+                PhotonNetwork.Instantiate(_weaponPickup.name, availableWeapons[index].transform.position, availableWeapons[index].transform.rotation, 0);
             }
             Instantiate(_weaponPickup, availableWeapons[index].transform.position, availableWeapons[index].transform.rotation);
         }

@@ -91,19 +91,16 @@ public class WeaponPickUp : MonoBehaviour
                     // check if full ammo
                     if (newWeapon.machineGun.clips < newWeapon.machineGun.bulletsPerClip * reserveAmmoLimit)
                     {
-						// Each pickup adds bulletsPerClip * pickAmmoMultiply, e.g. 30 * 1 = 30.
-						// The check above only tests the value before adding, so with
-						// bulletsPerClip 30 and limit 10, clips at 290 becomes 320, past the 300
-						// limit.
-						newWeapon.machineGun.clips += (newWeapon.machineGun.bulletsPerClip * pickAmmoMultiply);
+						// Each pickup adds bulletsPerClip * pickAmmoMultiply, e.g. 30 * 1 = 30, up to
+						// the limit: with bulletsPerClip 30 and limit 10, clips at 290 becomes 300.
+						newWeapon.machineGun.clips = Mathf.Min(newWeapon.machineGun.clips + newWeapon.machineGun.bulletsPerClip * pickAmmoMultiply, newWeapon.machineGun.bulletsPerClip * reserveAmmoLimit);
 						DestroyPickupObject();
 						actionsList.Add(ScriptLocalization.Get("Picked ammo for") + " | " + newWeapon.weaponName);
 						timer.Add(messageTimeOut);
 					}
                     else
                     {
-						// This text is overwritten later in the same Update by the info message
-						// block, which sets text before SetLowerInfoText is called.
+						// Kept by the info message block below while the player stays on the pickup.
 						text = "Full Ammo    ";
 					}
 				}
@@ -114,9 +111,8 @@ public class WeaponPickUp : MonoBehaviour
                     if (newWeapon.grenadeLauncher.ammoCount < reserveAmmoLimit)
                     {
 						// Grenade ammo counts single rounds, so the limit is reserveAmmoLimit
-						// itself (10), not scaled by a clip size. One pickup can still push the
-						// count past 10.
-						newWeapon.grenadeLauncher.ammoCount += pickAmmoMultiply;
+						// itself (10), not scaled by a clip size.
+						newWeapon.grenadeLauncher.ammoCount = Mathf.Min(newWeapon.grenadeLauncher.ammoCount + pickAmmoMultiply, reserveAmmoLimit);
 						DestroyPickupObject();
 						actionsList.Add(ScriptLocalization.Get("Picked ammo for") + " | " + newWeapon.weaponName);
 						timer.Add(messageTimeOut);
@@ -132,7 +128,7 @@ public class WeaponPickUp : MonoBehaviour
                     // check if full ammo
                     if (newWeapon.ShotGun.clips < newWeapon.ShotGun.bulletsPerClip * reserveAmmoLimit)
                     {
-						newWeapon.ShotGun.clips += (newWeapon.ShotGun.bulletsPerClip * pickAmmoMultiply);
+						newWeapon.ShotGun.clips = Mathf.Min(newWeapon.ShotGun.clips + newWeapon.ShotGun.bulletsPerClip * pickAmmoMultiply, newWeapon.ShotGun.bulletsPerClip * reserveAmmoLimit);
 						DestroyPickupObject();
 						actionsList.Add(ScriptLocalization.Get("Picked ammo for") + " | " + newWeapon.weaponName);
 						timer.Add(messageTimeOut);
@@ -218,7 +214,7 @@ public class WeaponPickUp : MonoBehaviour
             // gets the plain prefab name.
             text = ScriptLocalization.Get("Press <F> to pick") + "  |  " + GlobalDefines.GetWeaponAlias(weapName.Replace("(Clone)", string.Empty));
         }
-        else
+        else if (WeaponToPick == null || !availableWeaps.Contains(newWeapon))
         {
             text = string.Empty;
         }

@@ -190,5 +190,100 @@ public class AntiCheatTests : GameTest
         Engine.Step();
         Assert.Contains("Hack detected", GUI.LabelsDrawn);
         Assert.Contains(Debug.Messages, m => m.Contains("A PlayerPrefsProtected value has been changed!"));
+
+        // an edited string that is no base64, or too short for its layout, is forged too
+        int forged = Debug.Messages.Count(m => m.Contains("A PlayerPrefsProtected value has been changed!"));
+        foreach (string edited in new[] { "500", "AAE=", Convert.ToBase64String(new byte[] { 1, 2, 9, 0 }) })
+        {
+            PlayerPrefs.SetString(HashedKey("gold"), edited);
+            Assert.Equal(-1, PlayerPrefsProtected.GetInt("gold", -1));
+        }
+        Assert.Equal(forged + 3, Debug.Messages.Count(m => m.Contains("A PlayerPrefsProtected value has been changed!")));
+    }
+
+    [Fact]
+    public void ValueReadsAndWritesThePlainValueWhateverTheKeySlot()
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            stringProtected s = new stringProtected("gold " + i);
+            uintProtected u = (uint)i + 5;
+            charProtected c = (char)('a' + i);
+            doubleProtected x = i + 0.5;
+            decimalProtected d = i + 1.25m;
+            Assert.Equal(("gold " + i, (uint)i + 5, (char)('a' + i), i + 0.5, i + 1.25m), (s.Value, u.Value, c.Value, x.Value, d.Value));
+
+            s.Value = "silver";
+            u.Value = 9u;
+            c.Value = 'z';
+            x.Value = 2.5;
+            d.Value = 3.75m;
+            Assert.Equal(("silver", 9u, 'z', 2.5, 3.75m), (s.ToString(), (uint)u, (char)c, (double)x, (decimal)d));
+        }
+        Assert.Empty(reported);
+    }
+
+    [Fact]
+    public void ProtectedValuesCompareAndEqualByTheirPlainValueWhateverTheKeySlot()
+    {
+        // consecutive instances take consecutive key slots
+        uintProtected[] u = { 7u, 7u, 3u, 9u };
+        charProtected[] c = { 'k', 'k', 'c', 'x' };
+        doubleProtected[] x = { 0.7, 0.7, 0.3, 0.9 };
+        decimalProtected[] d = { 7m, 7m, 3m, 9m };
+        stringProtected[] s = { "k", "k", "c", "x" };
+        Assert.True(u[0].Equals(u[1]) && u[0].Equals((object)u[1]) && u[0].CompareTo(u[1]) == 0);
+        Assert.True(c[0].Equals(c[1]) && c[0].Equals((object)c[1]) && c[0].CompareTo(c[1]) == 0);
+        Assert.True(x[0].Equals(x[1]) && x[0].Equals((object)x[1]) && x[0].CompareTo(x[1]) == 0);
+        Assert.True(d[0].Equals(d[1]) && d[0].Equals((object)d[1]) && d[0].CompareTo(d[1]) == 0);
+        Assert.True(s[0].Equals((object)s[1]) && s[0].CompareTo((object)s[1]) == 0);
+
+        Assert.Equal(new uint[] { 3, 7, 7, 9 }, u.OrderBy(v => v).Select(v => (uint)v));
+        Assert.Equal("ckkx", new string(c.OrderBy(v => v).Select(v => (char)v).ToArray()));
+        Assert.Equal(new[] { 0.3, 0.7, 0.7, 0.9 }, x.OrderBy(v => v).Select(v => (double)v));
+        Assert.Equal(new[] { 3m, 7m, 7m, 9m }, d.OrderBy(v => v).Select(v => (decimal)v));
+        var list = new System.Collections.ArrayList(s);
+        list.Sort();
+        Assert.Equal(new[] { "c", "k", "k", "x" }, list.Cast<stringProtected>().Select(v => (string)v));
+        Assert.Empty(reported);
+    }
+
+    [Fact]
+    public void ADefaultProtectedValueReadsZeroAndIsNotReported()
+    {
+        Assert.Equal((0u, '\0', 0.0, 0m), ((uint)default(uintProtected), (char)default(charProtected),
+            (double)default(doubleProtected), (decimal)default(decimalProtected)));
+        decimalProtected d = default(decimalProtected);
+        d++;
+        Assert.Equal(1m, (decimal)d);
+        Assert.Empty(reported);
+    }
+
+    [Fact]
+    public void ADecimalIsScrambledInEveryWord()
+    {
+        decimalProtected d = 12.345m;
+        decimal stored = (decimal)typeof(decimalProtected).GetField("mValue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d);
+        int[] plain = decimal.GetBits(12.345m), scrambled = decimal.GetBits(stored);
+        Assert.All(new[] { 0, 1, 2 }, i => Assert.NotEqual(plain[i], scrambled[i]));
+    }
+
+    public class ProtectedHolder : MonoBehaviour
+    {
+        public stringProtected text;
+    }
+
+    [Fact]
+    public void AProtectedTextCopiedByInstantiateReadsTheSame()
+    {
+        var holders = new List<ProtectedHolder>();
+        for (int i = 0; i < 3; i++)
+        {
+            ProtectedHolder holder = new GameObject("Holder").AddComponent<ProtectedHolder>();
+            holder.text = "gold " + i;
+            holders.Add(UnityEngine.Object.Instantiate(holder.gameObject).GetComponent<ProtectedHolder>());
+        }
+        Assert.Equal(new[] { "gold 0", "gold 1", "gold 2" }, holders.Select(h => (string)h.text));
+        Assert.Empty(reported);
     }
 }

@@ -259,6 +259,20 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void AnEquippedWeaponWithoutWeaponInfoIsArmedWithoutStats()
+    {
+        // a saved profile with the PDR, which has no weapon info, as primary
+        PlayerPrefs.SetInt("WeaponShop_Equipped_1", 0);
+        PlayerPrefs.SetInt("WeaponShop_Equipped_4", 1);
+        GameManager gm = Join();
+
+        WeaponManager wm = gm.myPlayer.shooter.GetComponentInChildren<WeaponManager>();
+        Assert.Equal(new[] { "PDR", "Pistol" }, wm.GetAvailableWeapons().Select(w => w.name));
+        Assert.Equal(1f, wm.GetAvailableWeapons()[0].DamageFactor);
+        NoExceptions();
+    }
+
+    [Fact]
     public void RestartZeroesTheScoresAndSpawnsEveryoneAgain()
     {
         GameManager gm = Play("Mission1/PlayButton");

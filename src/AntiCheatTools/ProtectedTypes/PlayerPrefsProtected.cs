@@ -852,51 +852,63 @@ namespace AntiCheatTools.ProtectedTypes
 
         private static byte[] GetDecryptedBytes(string input)
         {
-            byte[] _encrypted = Convert.FromBase64String(input);
-            int encryptedLength = _encrypted.Length;
-            SecurityType secType = (SecurityType)_encrypted[encryptedLength - 1];
-            int hashLength = _encrypted[encryptedLength - 2];
-
-            int decryptedLength;
-            if (secType != SecurityType.ExternalOnly)
+            try
             {
-                int deviceIDLength = _encrypted[encryptedLength - 3];
-                decryptedLength = encryptedLength - deviceIDLength - hashLength - 3;
+                byte[] _encrypted = Convert.FromBase64String(input);
+                int encryptedLength = _encrypted.Length;
+                SecurityType secType = (SecurityType)_encrypted[encryptedLength - 1];
+                int hashLength = _encrypted[encryptedLength - 2];
 
-                byte[] deviceBytes = new byte[deviceIDLength];
-
-                for (int i = 0; i < deviceIDLength; ++i)
+                int decryptedLength;
+                if (secType != SecurityType.ExternalOnly)
                 {
-                    deviceBytes[i] = _encrypted[decryptedLength + hashLength + i];
+                    int deviceIDLength = _encrypted[encryptedLength - 3];
+                    decryptedLength = encryptedLength - deviceIDLength - hashLength - 3;
+
+                    byte[] deviceBytes = new byte[deviceIDLength];
+
+                    for (int i = 0; i < deviceIDLength; ++i)
+                    {
+                        deviceBytes[i] = _encrypted[decryptedLength + hashLength + i];
+                    }
+                    if (Convert.ToBase64String(deviceBytes) != GetBase64DeviceID)
+                    {
+                        if (sDebugging)
+                            Debug.LogWarning("PlayerPrefsProtected: The associated deviceID is not equal to the one of this device!");
+                        return null;
+                    }
                 }
-                if (Convert.ToBase64String(deviceBytes) != GetBase64DeviceID)
+                else
                 {
-                    if (sDebugging)
-                        Debug.LogWarning("PlayerPrefsProtected: The associated deviceID is not equal to the one of this device!");
-                    return null;
+                    decryptedLength = encryptedLength - hashLength - 2;
                 }
-            }
-            else
-            {
-                decryptedLength = encryptedLength - hashLength - 2;
-            }
-            byte[] decrypted = new byte[decryptedLength];
-            int keysLength = KEYS.Length;
-            for (int i = 0; i < decryptedLength; ++i)
-            {
-                decrypted[i] = (byte)(_encrypted[i] ^ KEYS[i % keysLength]);
-            }
-            byte[] currentHashBytes = Enumerable.Range(decryptedLength, hashLength).Select(x => _encrypted[x]).ToArray();
+                byte[] decrypted = new byte[decryptedLength];
+                int keysLength = KEYS.Length;
+                for (int i = 0; i < decryptedLength; ++i)
+                {
+                    decrypted[i] = (byte)(_encrypted[i] ^ KEYS[i % keysLength]);
+                }
+                byte[] currentHashBytes = Enumerable.Range(decryptedLength, hashLength).Select(x => _encrypted[x]).ToArray();
 
-            bool hashesAreEqual = Hash.VerifyHashBytes(decrypted, currentHashBytes, sCurrentHashType);
+                bool hashesAreEqual = Hash.VerifyHashBytes(decrypted, currentHashBytes, sCurrentHashType);
 
-            if (hashesAreEqual)
-                return decrypted;
-            else if (CheatDetector.IsDetectingPreferencesForging)
-                CheatDetector.DetectPreferencesForging(input);
-            else if (sDebugging)
-                Debug.LogWarning("PlayerPrefsProtected: A value change of the key " + input + " has been spotted!");
-            return null;
+                if (hashesAreEqual)
+                    return decrypted;
+                else if (CheatDetector.IsDetectingPreferencesForging)
+                    CheatDetector.DetectPreferencesForging(input);
+                else if (sDebugging)
+                    Debug.LogWarning("PlayerPrefsProtected: A value change of the key " + input + " has been spotted!");
+                return null;
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
+            {
+                // Not the layout GetEncryptedByteString writes: the stored string was edited.
+                if (CheatDetector.IsDetectingPreferencesForging)
+                    CheatDetector.DetectPreferencesForging(input);
+                else if (sDebugging)
+                    Debug.LogWarning("PlayerPrefsProtected: A value change of the key " + input + " has been spotted!");
+                return null;
+            }
         }
 
         private static string GetHashedKey(string key)

@@ -41,8 +41,9 @@ namespace AntiCheatTools.ProtectedTypes
 
         /// <summary>
         /// Slot of the key currently paired with mValue. The modulo keeps it in the range 0 to
-        /// Keys.Length - 1.
+        /// Keys.Length - 1. Serialized with the value, so that a copy reads it with the same key.
         /// </summary>
+        [SerializeField]
         int mIndex;
         [SerializeField]
         private char mValue;
@@ -94,7 +95,7 @@ namespace AntiCheatTools.ProtectedTypes
         static void PrivateUpdateKeys()
         {
             byte[] truKeys = new byte[128 * KEYS.Length];
-            new RNGCryptoServiceProvider().GetBytes(truKeys);
+            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(truKeys);
             for (int i = 0; i < KEYS.Length; ++i)
             {
                 KEYS[i] = BitConverter.ToChar(truKeys, i * 128);
@@ -115,6 +116,10 @@ namespace AntiCheatTools.ProtectedTypes
         /// </summary>
         void CheckFakeChange(char key)
         {
+            // A default instance, which no constructor scrambled, holds zero in both fields: it is
+            // a scrambled zero from now on.
+            if (mValue == 0 && mFake == 0)
+                mValue = (char)(mFake ^ key);
             if (mFake != (ushort)(mValue ^ key))
             {
                 if (CheatDetector.IsDetectingMemoryModifcation)
@@ -144,30 +149,29 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// The setter stores the given value directly as the scrambled field with slot 0. The
-        /// getter removes the current key and then Keys[0].
+        /// The setter scrambles the given value with slot 0. The getter removes the current key.
         /// </summary>
         public char Value
         {
             get
             {
                 CheckFakeChange(GetKey());
-                return (char)((ushort)(mValue ^ GetKey()) ^ Keys[0]);
+                return (char)(mValue ^ GetKey());
             }
             set
             {
                 mIndex = 0;
-                mFake = (char)(value ^ Keys[0]);
-                mValue = value;
+                mFake = value;
+                mValue = (char)(value ^ Keys[0]);
             }
         }
 
         /// <summary>
-        /// Compares the stored scrambled fields directly.
+        /// Compares the plain characters.
         /// </summary>
         public int CompareTo(charProtected obj)
         {
-            return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+            return Unprotected.CompareTo(obj.Unprotected);
         }
 
         public int CompareTo(object obj)
@@ -179,17 +183,17 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// Equality also looks only at the scrambled fields.
+        /// Equality also looks at the plain characters.
         /// </summary>
         public bool Equals(charProtected obj)
         {
-            return mValue == obj.mValue;
+            return Unprotected == obj.Unprotected;
         }
 
         public override bool Equals(object obj)
         {
             if (obj is charProtected)
-                return mValue == ((charProtected)obj).mValue;
+                return Unprotected == ((charProtected)obj).Unprotected;
             else
                 return false;
         }

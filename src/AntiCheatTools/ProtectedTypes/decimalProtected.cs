@@ -26,7 +26,7 @@ namespace AntiCheatTools.ProtectedTypes
             public decimal d;
             [FieldOffset(0)]
             public long l1;
-            [FieldOffset(1)]
+            [FieldOffset(8)]
             public long l2;
         }
 
@@ -216,7 +216,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             byte[] truKeys = new byte[128 * KEYS.Length];
             System.Random rand = new System.Random();
-            new RNGCryptoServiceProvider().GetBytes(truKeys);
+            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(truKeys);
             for (int i = 0; i < KEYS.Length; ++i)
             {
                 int[] bits = Enumerable.Range(0, 4).Select(x => BitConverter.ToInt32(truKeys, i * 128 + x * 32)).ToArray();
@@ -241,6 +241,10 @@ namespace AntiCheatTools.ProtectedTypes
         /// </summary>
         void CheckFakeChange(decimal key)
         {
+            // A default instance, which no constructor scrambled, holds zero in both fields: it is
+            // a scrambled zero from now on.
+            if (mValue == 0 && mFake == 0)
+                mValue = CalcDecimal(mFake, key);
             if (mFake != CalcDecimal(mValue, key))
             {
                 if (CheatDetector.IsDetectingMemoryModifcation)
@@ -274,15 +278,14 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 CheckFakeChange(GetKey());
-                return CalcDecimal(CalcDecimal(mValue, GetKey()), Keys[0]);
+                return CalcDecimal(mValue, GetKey());
             }
             set
             {
-                // The setter takes the value as already scrambled with slot 0 and derives mFake
-                // from it.
+                // The setter scrambles the value with slot 0.
                 mIndex = 0;
-                mFake = CalcDecimal(value, Keys[0]);
-                mValue = value;
+                mFake = value;
+                mValue = CalcDecimal(value, Keys[0]);
             }
         }
 
@@ -301,11 +304,11 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// Compares the scrambled fields directly.
+        /// Compares the plain values.
         /// </summary>
         public int CompareTo(decimalProtected obj)
         {
-            return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+            return Unprotected.CompareTo(obj.Unprotected);
         }
 
         public int CompareTo(object obj)
@@ -317,17 +320,17 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// Equality also compares only the scrambled fields.
+        /// Equality also compares the plain values.
         /// </summary>
         public bool Equals(decimalProtected obj)
         {
-            return mValue == obj.mValue;
+            return Unprotected == obj.Unprotected;
         }
 
         public override bool Equals(object obj)
         {
             if (obj is decimalProtected)
-                return mValue == ((decimalProtected)obj).mValue;
+                return Unprotected == ((decimalProtected)obj).Unprotected;
             else
                 return false;
         }

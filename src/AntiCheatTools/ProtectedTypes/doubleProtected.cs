@@ -50,8 +50,10 @@ namespace AntiCheatTools.ProtectedTypes
         private static bool sAllowRuntimeKeysUpdate = false;
 
         /// <summary>
-        /// Current key slot, kept below Keys.Length by the modulo.
+        /// Current key slot, kept below Keys.Length by the modulo. Serialized with the value, so
+        /// that a copy reads it with the same key.
         /// </summary>
+        [SerializeField]
         int mIndex;
         [SerializeField]
         private double mValue;
@@ -95,7 +97,7 @@ namespace AntiCheatTools.ProtectedTypes
         static void PrivateUpdateKeys()
         {
             byte[] truKeys = new byte[128 * KEYS.Length];
-            new RNGCryptoServiceProvider().GetBytes(truKeys);
+            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(truKeys);
             for (int i = 0; i < KEYS.Length; ++i)
             {
                 KEYS[i] = BitConverter.ToDouble(truKeys, i * 128);
@@ -112,6 +114,10 @@ namespace AntiCheatTools.ProtectedTypes
 
         void CheckFakeChange(double key)
         {
+            // A default instance, which no constructor scrambled, holds zero in both fields: it is
+            // a scrambled zero from now on.
+            if (mValue == 0 && mFake == 0)
+                mValue = CalcDouble(mFake, key);
             if (!mFake.Equals(CalcDouble(mValue, key)))
             {
                 if (CheatDetector.IsDetectingMemoryModifcation)
@@ -144,15 +150,14 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 CheckFakeChange(GetKey());
-                return CalcDouble(CalcDouble(mValue, GetKey()), Keys[0]);
+                return CalcDouble(mValue, GetKey());
             }
             set
             {
-                // The setter takes the value as already scrambled with slot 0 and derives mFake
-                // from it.
+                // The setter scrambles the value with slot 0.
                 mIndex = 0;
-                mFake = CalcDouble(value, Keys[0]);
-                mValue = value;
+                mFake = value;
+                mValue = CalcDouble(value, Keys[0]);
             }
         }
 
@@ -169,11 +174,11 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// Compares the scrambled fields directly.
+        /// Compares the plain values.
         /// </summary>
         public int CompareTo(doubleProtected obj)
         {
-            return mValue > obj.mValue ? 1 : mValue < obj.mValue ? -1 : 0;
+            return Unprotected.CompareTo(obj.Unprotected);
         }
 
         public int CompareTo(object obj)
@@ -185,17 +190,17 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// Equality also compares only the scrambled fields.
+        /// Equality also compares the plain values.
         /// </summary>
         public bool Equals(doubleProtected obj)
         {
-            return mValue == obj.mValue;
+            return Unprotected.Equals(obj.Unprotected);
         }
 
         public override bool Equals(object obj)
         {
             if (obj is doubleProtected)
-                return mValue == ((doubleProtected)obj).mValue;
+                return Unprotected.Equals(((doubleProtected)obj).Unprotected);
             else
                 return false;
         }

@@ -42,7 +42,8 @@ namespace AntiCheatTools.ProtectedTypes
         /// When updates are off it stays null and Keys reads the shared array.
         /// </summary>
         private string[] mKeys;
-        //! Which key will be used on next access?
+        //! Which key will be used on next access? Serialized with the value, so a copy reads it with the same key
+        [SerializeField]
         private int mIndex;
 
         //! Real, encrypted value
@@ -172,18 +173,15 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 CheckFakeChange(GetKey());
-                // The inner CalcString undoes the per-instance key. The outer one applies Keys[0]
-                // again, matching the layout the setter below writes.
-                return CalcString(CalcString(mValue, GetKey()), Keys[0]);
+                return CalcString(mValue, GetKey());
             }
             set
             {
-                // The setter pins the index to 0. It stores the given text directly in mValue and
-                // keeps the decoy as that text XORed with Keys[0], so CheckFakeChange sees
-                // matching fields.
+                // The setter pins the index to 0: mValue holds the text encrypted with Keys[0] and
+                // the decoy holds the plain text, as every other write leaves them.
                 mIndex = 0;
-                mFake = CalcString(value, Keys[0]);
-                mValue = value;
+                mFake = value;
+                mValue = CalcString(value, Keys[0]);
             }
         }
 
@@ -202,13 +200,12 @@ namespace AntiCheatTools.ProtectedTypes
 
         // Object interface
         public object Clone() { return Unprotected.Clone(); }
-        public int CompareTo(object value) { return Unprotected.CompareTo(value); }
+        public int CompareTo(object value) { return Unprotected.CompareTo(value is stringProtected ? ((stringProtected)value).Unprotected : value); }
         public int CompareTo(stringProtected strB) { return Unprotected.CompareTo(strB.Unprotected); }
         /// <summary>
-        /// Comparison is done on the decrypted text, so a stringProtected argument is compared as
-        /// an object against a plain string.
+        /// Comparison is done on the decrypted text, of a stringProtected argument too.
         /// </summary>
-        public override bool Equals(object obj) { return Unprotected.Equals(obj); }
+        public override bool Equals(object obj) { return Unprotected.Equals(obj is stringProtected ? ((stringProtected)obj).Unprotected : obj); }
         public bool Equals(stringProtected value) { return Unprotected.Equals(value.Unprotected); }
         public static bool Equals(stringProtected a, stringProtected b) { return string.Equals(a.Unprotected, b.Unprotected); }
         public bool Equals(stringProtected value, StringComparison comparisonType) { return Unprotected.Equals(value.Unprotected, comparisonType); }
@@ -283,7 +280,7 @@ namespace AntiCheatTools.ProtectedTypes
         public Int32 IndexOfAny(Char[] anyOf, Int32 startIndex, Int32 count) { return Unprotected.IndexOfAny(anyOf, startIndex, count); }
         public stringProtected Insert(Int32 startIndex, stringProtected value) { return (stringProtected)Unprotected.Insert(startIndex, value.Unprotected); }
         public static stringProtected Intern(stringProtected str) { return (stringProtected)string.Intern(str.Unprotected); }
-        public static stringProtected IsInterned(stringProtected str) { return (stringProtected)string.IsInterned(str.Unprotected); }
+        public static stringProtected IsInterned(stringProtected str) { string interned = string.IsInterned(str.Unprotected); return interned == null ? null : (stringProtected)interned; }
         public Boolean IsNormalized() { return Unprotected.IsNormalized(); }
         public Boolean IsNormalized(NormalizationForm normalizationForm) { return Unprotected.IsNormalized(normalizationForm); }
         public static Boolean IsNullOrEmpty(stringProtected value) { return string.IsNullOrEmpty(value.Unprotected); }

@@ -36,7 +36,8 @@ namespace AntiCheatTools.ProtectedTypes
         /// affect the others.
         /// </summary>
         private UInt32[] mKeys;
-        //! Which key will be used on next access?
+        //! Which key will be used on next access? Serialized with the value, so a copy reads it with the same key
+        [SerializeField]
         private int mIndex;
 
         //! Real, encrypted value
@@ -80,6 +81,8 @@ namespace AntiCheatTools.ProtectedTypes
             \param key The key used for object initialization, this one will be used! */
         private void CheckFakeChange(UInt32 key)
         {
+            // A default instance, which no constructor encrypted, holds zero in both fields: it is an encrypted zero from now on
+            if (mValue == 0 && mFake == 0) mValue = mFake ^ key;
             if (mFake != (mValue ^ key) && CheatDetector.IsDetectingMemoryModifcation) CheatDetector.DetectMemoryModification(GetType());
         }
         //! Get key, if onSet is called, a new key is selected for payload calculation
@@ -110,25 +113,25 @@ namespace AntiCheatTools.ProtectedTypes
             get
             {
                 CheckFakeChange(GetKey());
-                return (mValue ^ GetKey()) ^ Keys[0];
+                return (mValue ^ GetKey());
             }
             set
             {
                 mIndex = 0;
-                mFake = (value ^ Keys[0]);
-                mValue = value;
+                mFake = value;
+                mValue = (value ^ Keys[0]);
             }
         }
 
         // Object interface
-        public int CompareTo(uintProtected obj) { return mValue > obj.mValue ? 1 : (mValue < obj.mValue ? (-1) : 0); }
+        public int CompareTo(uintProtected obj) { return Unprotected.CompareTo(obj.Unprotected); }
         public int CompareTo(object obj)
         {
             if (obj is uintProtected) return CompareTo((uintProtected)obj);
             throw new ArgumentException("obj is not an uintProtected");
         }
-        public bool Equals(uintProtected obj) { return mValue == obj.mValue; }
-        public override bool Equals(object obj) { return obj is uintProtected ? mValue == ((uintProtected)obj).mValue : false; }
+        public bool Equals(uintProtected obj) { return Unprotected == obj.Unprotected; }
+        public override bool Equals(object obj) { return obj is uintProtected ? Unprotected == ((uintProtected)obj).Unprotected : false; }
         /// <summary>
         /// The hash is taken from the decrypted value.
         /// </summary>

@@ -149,14 +149,13 @@ namespace AntiCheatTools.ProtectedTypes
         }
 
         /// <summary>
-        /// The setter scrambles the given value with slot 0. The getter removes the current key.
+        /// The setter scrambles the given value with slot 0. The getter reads it as every member does.
         /// </summary>
         public char Value
         {
             get
             {
-                CheckFakeChange(GetKey());
-                return (char)(mValue ^ GetKey());
+                return Unprotected;
             }
             set
             {

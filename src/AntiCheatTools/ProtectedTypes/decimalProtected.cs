@@ -277,8 +277,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             get
             {
-                CheckFakeChange(GetKey());
-                return CalcDecimal(mValue, GetKey());
+                return Unprotected;
             }
             set
             {

@@ -149,8 +149,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             get
             {
-                CheckFakeChange(GetKey());
-                return CalcDouble(mValue, GetKey());
+                return Unprotected;
             }
             set
             {

@@ -112,8 +112,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             get
             {
-                CheckFakeChange(GetKey());
-                return (mValue ^ GetKey());
+                return Unprotected;
             }
             set
             {

@@ -13,10 +13,10 @@ public class PlayerDamage : Photon.MonoBehaviour
         public float damage;
         public string boxName;
 
-        public HitBoxes(Collider box1, float damage1)
+        public HitBoxes(Collider box, float damage)
         {
-            this.box = box1;
-            this.damage = damage1;
+            this.box = box;
+            this.damage = damage;
             this.boxName = string.Empty;
         }
     }
@@ -40,7 +40,7 @@ public class PlayerDamage : Photon.MonoBehaviour
     private float fadeValueB;
     [HideInInspector]
     public bool disableDamage;
-    private bool weKilled;
+    private bool isDead;
     private RoomMultiplayerMenu rmm;
     private RoomSingleplayerMenu rmmSP;
     private Collider bodyBoxCollider;
@@ -168,7 +168,7 @@ public class PlayerDamage : Photon.MonoBehaviour
 
     private void DoDamageSinglePlayer(float damage, GameManager.Player player, string weaponName, string hitBoxName, Vector3 hitPoint)
     {
-        if (this.weKilled)
+        if (this.isDead)
         {
             return;
         }
@@ -180,19 +180,19 @@ public class PlayerDamage : Photon.MonoBehaviour
         if (this.currentHp <= 0f)
         {
             this.currentHp = 0f;
-            this.weKilled = true;
+            this.isDead = true;
             GameEventArgs gameEventArgs = new GameEventArgs(eEventType.PLAYER_DEAD);
             gameEventArgs.strParam1 = base.gameObject.name;
             gameEventArgs.strParam2 = ((player != null) ? player.name : string.Empty);
             gameEventArgs.nParam1 = ((!(base.gameObject != null) || !(this.gameManager.myPlayer.shooter == base.gameObject)) ? 0 : 1);
             EventsManager.SendEvent(gameEventArgs);
-            GameObject gameObject = PoolManager.Pools["Ragdolls"].Spawn(this.ragdoll.transform, base.transform.position, base.transform.rotation).gameObject;
-            RagdollController component = gameObject.GetComponent<RagdollController>();
-            component.UpdateRagdollArmor(base.gameObject);
+            GameObject ragdollObject = PoolManager.Pools["Ragdolls"].Spawn(this.ragdoll.transform, base.transform.position, base.transform.rotation).gameObject;
+            RagdollController ragdollController = ragdollObject.GetComponent<RagdollController>();
+            ragdollController.UpdateRagdollArmor(base.gameObject);
             if (hitBoxName == "Explosion")
             {
-                component.GoToDeathState();
-                this.ApplyExplosionForceToRagdoll(gameObject, hitPoint);
+                ragdollController.GoToDeathState();
+                this.ApplyExplosionForceToRagdoll(ragdollObject, hitPoint);
             }
             if (this.weaponManager != null)
             {
@@ -205,17 +205,17 @@ public class PlayerDamage : Photon.MonoBehaviour
             if (this.isMine)
             {
                 GlobalManager.Instance.OnDeath();
-                component.playerName = base.gameObject.name;
+                ragdollController.playerName = base.gameObject.name;
                 if (GlobalManager.Instance.missions.MissionIsActive())
                 {
-                    component.RespawnAfter(true);
+                    ragdollController.RespawnAfter(true);
                 }
             }
             else
             {
-                component.clearCamera();
-                component.playerName = base.gameObject.name;
-                component.RespawnAfter(false);
+                ragdollController.clearCamera();
+                ragdollController.playerName = base.gameObject.name;
+                ragdollController.RespawnAfter(false);
                 if (this.gameManager.myPlayer == player)
                 {
                     GlobalManager.Instance.OnKill();
@@ -224,10 +224,10 @@ public class PlayerDamage : Photon.MonoBehaviour
             GameManager.Player playerByName = this.gameManager.GetPlayerByName(base.gameObject.name);
             if (playerByName != null && player != null && player != playerByName)
             {
-                bool flag = GlobalManager.Instance.missions.GetCurrentMissionType() == MissionsManager.MissionType.TEAM_DEATHMATCH && player.teamName.CompareTo(playerByName.teamName) == 0;
+                bool sameTeam = GlobalManager.Instance.missions.GetCurrentMissionType() == MissionsManager.MissionType.TEAM_DEATHMATCH && player.teamName.CompareTo(playerByName.teamName) == 0;
                 playerByName.deaths++;  
                 this.rmmSP.gameObject.GetComponent<WhoKilledWho>().networkAddMessage2(player.name, playerByName.name, "killed", player.teamName);
-                if (!flag)
+                if (!sameTeam)
                 {
                     player.kills++;
                     if (player.teamName == this.rmmSP.team_1.teamName)
@@ -250,12 +250,12 @@ public class PlayerDamage : Photon.MonoBehaviour
         }
         else
         {
-            GameEventArgs gameEventArgs2 = new GameEventArgs(eEventType.PLAYER_HIT);
-            gameEventArgs2.strParam1 = base.gameObject.name;
-            gameEventArgs2.strParam2 = ((player != null) ? player.name : string.Empty);
-            gameEventArgs2.obj1 = base.gameObject;
-            gameEventArgs2.fParam1 = damage;
-            EventsManager.SendEvent(gameEventArgs2);
+            GameEventArgs gameEventArgs = new GameEventArgs(eEventType.PLAYER_HIT);
+            gameEventArgs.strParam1 = base.gameObject.name;
+            gameEventArgs.strParam2 = ((player != null) ? player.name : string.Empty);
+            gameEventArgs.obj1 = base.gameObject;
+            gameEventArgs.fParam1 = damage;
+            EventsManager.SendEvent(gameEventArgs);
         }
     }
 
@@ -273,7 +273,7 @@ public class PlayerDamage : Photon.MonoBehaviour
 
     private void DoDamage(float damage, int playerPhotonId, string weaponName, string hitBoxName, Vector3 hitPoint)
     {
-        if (this.weKilled)
+        if (this.isDead)
         {
             return;
         }
@@ -282,21 +282,21 @@ public class PlayerDamage : Photon.MonoBehaviour
         if (this.currentHp <= 0f)
         {
             this.currentHp = 0f;
-            this.weKilled = true;
-            GameObject gameObject = PoolManager.Pools["Ragdolls"].Spawn(this.ragdoll.transform, base.transform.position, base.transform.rotation).gameObject;
-            RagdollController component = gameObject.GetComponent<RagdollController>();
-            component.UpdateRagdollArmor(base.gameObject);
+            this.isDead = true;
+            GameObject ragdollObject = PoolManager.Pools["Ragdolls"].Spawn(this.ragdoll.transform, base.transform.position, base.transform.rotation).gameObject;
+            RagdollController ragdollController = ragdollObject.GetComponent<RagdollController>();
+            ragdollController.UpdateRagdollArmor(base.gameObject);
             if (hitBoxName == "Explosion")
             {
-                component.GoToDeathState();
-                this.ApplyExplosionForceToRagdoll(gameObject, hitPoint);
+                ragdollController.GoToDeathState();
+                this.ApplyExplosionForceToRagdoll(ragdollObject, hitPoint);
             }
             if (this.weaponManager != null && base.photonView.isMine)
             {
-                PlayerNetworkController component2 = base.gameObject.GetComponent<PlayerNetworkController>();
-                if (component2 != null)
+                PlayerNetworkController networkController = base.gameObject.GetComponent<PlayerNetworkController>();
+                if (networkController != null)
                 {
-                    this.weaponManager.DropWeapon(component2.GetCurrentActiveWeaponName());
+                    this.weaponManager.DropWeapon(networkController.GetCurrentActiveWeaponName());
                 }
             }
             for (int i = 0; i < base.transform.childCount; i++)
@@ -306,47 +306,43 @@ public class PlayerDamage : Photon.MonoBehaviour
             this.RemovePlayerColliders();
             if (!base.photonView.isMine)
             {
-                component.clearCamera();
+                ragdollController.clearCamera();
                 if (PhotonNetwork.player.ID == playerPhotonId)
                 {
                     GlobalManager.Instance.OnKill();
                     GameObject.FindWithTag("Network").SendMessage("AddKillNotification", base.gameObject.name, SendMessageOptions.DontRequireReceiver);
-                    int num = (int)PhotonNetwork.player.customProperties["Kills"];
-                    num++;
-                    ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
-                    hashtable.Add("Kills", num);
-                    ExitGames.Client.Photon.Hashtable customProperties = hashtable;
-                    PhotonNetwork.player.SetCustomProperties(customProperties, null, false);
+                    int kills = (int)PhotonNetwork.player.customProperties["Kills"];
+                    kills++;
+                    ExitGames.Client.Photon.Hashtable playerProperties = new ExitGames.Client.Photon.Hashtable();
+                    playerProperties.Add("Kills", kills);
+                    PhotonNetwork.player.SetCustomProperties(playerProperties, null, false);
                     if ((string)PhotonNetwork.player.customProperties["TeamName"] == this.rmm.team_1.teamName)
                     {
-                        int num2 = (int)PhotonNetwork.room.customProperties["Team1Score"];
-                        num2++;
-                        ExitGames.Client.Photon.Hashtable hashtable2 = new ExitGames.Client.Photon.Hashtable();
-                        hashtable2.Add("Team1Score", num2);
-                        ExitGames.Client.Photon.Hashtable customProperties2 = hashtable2;
-                        PhotonNetwork.room.SetCustomProperties(customProperties2, null, false);
+                        int team1Score = (int)PhotonNetwork.room.customProperties["Team1Score"];
+                        team1Score++;
+                        ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable();
+                        roomProperties.Add("Team1Score", team1Score);
+                        PhotonNetwork.room.SetCustomProperties(roomProperties, null, false);
                     }
                     if ((string)PhotonNetwork.player.customProperties["TeamName"] == this.rmm.team_2.teamName)
                     {
-                        int num3 = (int)PhotonNetwork.room.customProperties["Team2Score"];
-                        num3++;
-                        ExitGames.Client.Photon.Hashtable hashtable3 = new ExitGames.Client.Photon.Hashtable();
-                        hashtable3.Add("Team2Score", num3);
-                        ExitGames.Client.Photon.Hashtable customProperties3 = hashtable3;
-                        PhotonNetwork.room.SetCustomProperties(customProperties3, null, false);
+                        int team2Score = (int)PhotonNetwork.room.customProperties["Team2Score"];
+                        team2Score++;
+                        ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable();
+                        roomProperties.Add("Team2Score", team2Score);
+                        PhotonNetwork.room.SetCustomProperties(roomProperties, null, false);
                     }
                 }
             }
             else
             {
                 GlobalManager.Instance.OnDeath();
-                gameObject.GetComponent<RagdollController>().RespawnAfter(true);
-                int num4 = (int)PhotonNetwork.player.customProperties["Deaths"];
-                num4++;
-                ExitGames.Client.Photon.Hashtable hashtable4 = new ExitGames.Client.Photon.Hashtable();
-                hashtable4.Add("Deaths", num4);
-                ExitGames.Client.Photon.Hashtable customProperties4 = hashtable4;
-                PhotonNetwork.player.SetCustomProperties(customProperties4, null, false);
+                ragdollObject.GetComponent<RagdollController>().RespawnAfter(true);
+                int deaths = (int)PhotonNetwork.player.customProperties["Deaths"];
+                deaths++;
+                ExitGames.Client.Photon.Hashtable playerProperties = new ExitGames.Client.Photon.Hashtable();
+                playerProperties.Add("Deaths", deaths);
+                PhotonNetwork.player.SetCustomProperties(playerProperties, null, false);
                 base.StartCoroutine(this.DestroyPlayer(0.2f));
             }
             GameEventArgs gameEventArgs = new GameEventArgs(eEventType.PLAYER_DEAD);
@@ -356,12 +352,12 @@ public class PlayerDamage : Photon.MonoBehaviour
         }
         else
         {
-            GameEventArgs gameEventArgs2 = new GameEventArgs(eEventType.PLAYER_HIT);
-            gameEventArgs2.strParam1 = base.gameObject.name;
-            gameEventArgs2.nParam1 = playerPhotonId;
-            gameEventArgs2.obj1 = base.gameObject;
-            gameEventArgs2.fParam1 = damage;
-            EventsManager.SendEvent(gameEventArgs2);
+            GameEventArgs gameEventArgs = new GameEventArgs(eEventType.PLAYER_HIT);
+            gameEventArgs.strParam1 = base.gameObject.name;
+            gameEventArgs.nParam1 = playerPhotonId;
+            gameEventArgs.obj1 = base.gameObject;
+            gameEventArgs.fParam1 = damage;
+            EventsManager.SendEvent(gameEventArgs);
         }
     }
 
@@ -387,17 +383,17 @@ public class PlayerDamage : Photon.MonoBehaviour
     [PunRPC]
     private void DoSwapTeams()
     {
-        GameObject gameObject = PoolManager.Pools["Ragdolls"].Spawn(this.ragdoll.transform, base.transform.position, base.transform.rotation).gameObject;
-        RagdollController component = gameObject.GetComponent<RagdollController>();
-        component.UpdateRagdollArmor(base.gameObject);
+        GameObject ragdollObject = PoolManager.Pools["Ragdolls"].Spawn(this.ragdoll.transform, base.transform.position, base.transform.rotation).gameObject;
+        RagdollController ragdollController = ragdollObject.GetComponent<RagdollController>();
+        ragdollController.UpdateRagdollArmor(base.gameObject);
         if (base.photonView.isMine)
         {
-            component.RespawnAfter(true);
+            ragdollController.RespawnAfter(true);
             base.StartCoroutine(this.DestroyPlayer(0f));
         }
         else
         {
-            component.clearCamera();
+            ragdollController.clearCamera();
         }
     }
 
@@ -407,8 +403,8 @@ public class PlayerDamage : Photon.MonoBehaviour
         {
             return;
         }
-        this.scale.x = (float)Screen.width / this.originalWidth;
-        this.scale.y = (float)Screen.height / this.originalHeight;
+        this.scale.x = Screen.width / this.originalWidth;
+        this.scale.y = Screen.height / this.originalHeight;
         this.scale.z = 1f;
         Matrix4x4 matrix = GUI.matrix;
         GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, this.scale);
@@ -456,10 +452,10 @@ public class PlayerDamage : Photon.MonoBehaviour
 
     private void RemovePlayerColliders()
     {
-        Collider[] componentsInChildren = base.gameObject.GetComponentsInChildren<Collider>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        Collider[] colliders = base.gameObject.GetComponentsInChildren<Collider>();
+        for (int i = 0; i < colliders.Length; i++)
         {
-            componentsInChildren[i].enabled = false;
+            colliders[i].enabled = false;
         }
     }
 
@@ -471,23 +467,23 @@ public class PlayerDamage : Photon.MonoBehaviour
     private IEnumerator ApplyExplosionForceToRagdollDelay(GameObject ragdollObj, Vector3 explosionPosition)
     {
         yield return new WaitForSeconds(0.01f);
-        Vector3 b = ragdollObj.transform.position - explosionPosition;
-        if (b.y < 0f)
+        Vector3 direction = ragdollObj.transform.position - explosionPosition;
+        if (direction.y < 0f)
         {
-            b.y = 1f;
+            direction.y = 1f;
         }
-        b.Normalize();
-        Rigidbody[] componentsInChildren = ragdollObj.GetComponentsInChildren<Rigidbody>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        direction.Normalize();
+        Rigidbody[] rigidbodies = ragdollObj.GetComponentsInChildren<Rigidbody>();
+        for (int i = 0; i < rigidbodies.Length; i++)
         {
-            componentsInChildren[i].AddForce(b * 10f, ForceMode.Impulse);
+            rigidbodies[i].AddForce(direction * 10f, ForceMode.Impulse);
         }
         yield break;
     }
 
     public bool IsDead()
     {
-        return this.weKilled;
+        return this.isDead;
     }
 
     public Vector3 GetBodyBoxPosition()
@@ -512,8 +508,8 @@ public class PlayerDamage : Photon.MonoBehaviour
 
     public void ChangeHP(float newHpValue)
     {
-        float a = this.currentHp / this.hp;
+        float hpFraction = this.currentHp / this.hp;
         this.hp = newHpValue;
-        this.currentHp = Mathf.Max(a * this.hp, 1f);
+        this.currentHp = Mathf.Max(hpFraction * this.hp, 1f);
     }
 }

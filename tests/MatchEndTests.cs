@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 13: a match ends and the game goes back to the menu, by Escape, by the round's time and by
+/// A match ends and the game goes back to the menu, by Escape, by the round's time and by
 /// a mission's goal with its reward.
 /// </summary>
 public class MatchEndTests : GameTest

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 7, jobs 1-4: match set-up, joining, damage and death offline and online (by shots and the
-/// bots' fight since issue 12), each played from the menu into the example's map scene.
+/// Match set-up, joining, damage and death offline and online (by shots and the bots' fight),
+/// each played from the menu into the example's map scene.
 /// </summary>
 public class MatchTests : GameTest
 {
@@ -102,7 +102,7 @@ public class MatchTests : GameTest
         Assert.DoesNotContain(Debug.Messages, m => m.StartsWith("Exception:"));
     }
 
-    // Job 1 ----------------------------------------------------------------------------------
+    // ---- match set-up
 
     [Fact]
     public void TeamDeathmatchSetsUpNamedBotsOnTheirTeamsSpawnPoints()
@@ -197,7 +197,7 @@ public class MatchTests : GameTest
             Assert.Contains(gm.GetFreeSpawnPoint(three), three);
     }
 
-    // Job 2 ----------------------------------------------------------------------------------
+    // ---- joining
 
     [Fact]
     public void JoinClickSpawnsTheLocalPlayerArmedFromTheProfile()
@@ -298,7 +298,7 @@ public class MatchTests : GameTest
         NoExceptions();
     }
 
-    // Job 3 ----------------------------------------------------------------------------------
+    // ---- damage and death
 
     [Fact]
     public void ShootingABotDeadScoresLeavesARagdollAndAPickupAndTheBotRespawns()
@@ -478,7 +478,7 @@ public class MatchTests : GameTest
         NoExceptions();
     }
 
-    // Job 4 ----------------------------------------------------------------------------------
+    // ---- online
 
     /// <summary>Online: another player's room on Factory, joined from the room list, then team A.</summary>
     static RoomMultiplayerMenu JoinOnline()

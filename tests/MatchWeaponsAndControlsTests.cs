@@ -4,12 +4,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Match jobs 5-9 of issue 7: weapons in hand, pickups, touch controls, ladders, room flags and factions.
+/// Match jobs: weapons in hand, pickups, touch controls, ladders, room flags and factions.
 /// Every test gets into a match as the program does; the engine stand-in's physics sends the trigger messages.
 /// </summary>
-public class MatchTests2 : GameTest
+public class MatchWeaponsAndControlsTests : GameTest
 {
-    public MatchTests2()
+    public MatchWeaponsAndControlsTests()
     {
         EasyTouch.SetTouchCount(0);
     }
@@ -82,7 +82,7 @@ public class MatchTests2 : GameTest
         Assert.DoesNotContain(Debug.Messages, m => m.StartsWith("Exception:"));
     }
 
-    // ---- job 5: weapons in hand
+    // ---- weapons in hand
 
     [Fact]
     public void NumberKeySwitchesWeaponAfterSwitchTimeWithTakeOutAndIn()
@@ -211,7 +211,7 @@ public class MatchTests2 : GameTest
         NoExceptions();
     }
 
-    // ---- job 6: pickups
+    // ---- pickups
 
     [Fact]
     public void StandingInAPickupTakesAmmoAndShowsTheMessageUntilItTimesOut()
@@ -320,7 +320,7 @@ public class MatchTests2 : GameTest
         NoExceptions();
     }
 
-    // ---- job 7: touch controls
+    // ---- touch controls
 
     [Fact]
     public void TouchButtonsGiveHeldAndOneShotStatesFromEasyButtonEvents()
@@ -461,7 +461,7 @@ public class MatchTests2 : GameTest
         Assert.Null(GameObject.Find("CrouchButton"));
     }
 
-    // ---- job 8: ladders
+    // ---- ladders
 
     /// <summary>Faces the player toward the point (seen from above) and holds forward until the ladder latches him.</summary>
     static void WalkIntoLadder(GameObject player, Vector3 point)
@@ -506,7 +506,7 @@ public class MatchTests2 : GameTest
         NoExceptions();
     }
 
-    // ---- job 9: room flags and factions
+    // ---- room flags and factions
 
     [Fact]
     public void DoubleFlagsReachGameUtilsFromTheOnlineRoom()
@@ -560,7 +560,7 @@ public class MatchTests2 : GameTest
         Assert.Contains(GameUtils.GetFreeSpawnPoint(taken), taken);
     }
 
-    // ---- issue 11: the start's input lines
+    // ---- the start's input lines
 
     /// <summary>Notes whether GameInput reported a swipe in any frame.</summary>
     class SwipeProbe : MonoBehaviour

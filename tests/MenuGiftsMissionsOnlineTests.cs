@@ -3,10 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Main menu jobs 7-12 of issue 6: gifts, missions, online, the change-username panel and the name
+/// Main menu jobs: gifts, missions, online, the change-username panel and the name
 /// popup, Back and Escape with the popups, and the chat commands of a test build.
 /// </summary>
-public class MenuTests2 : GameTest
+public class MenuGiftsMissionsOnlineTests : GameTest
 {
     public override void Dispose()
     {
@@ -40,7 +40,7 @@ public class MenuTests2 : GameTest
     }
 
     // ---------------------------------------------------------------------------------------------
-    // Job 7: gifts
+    // Gifts
 
     [Fact]
     public void LevelUpAndDailyGiftsComeInTurnPayAndStayCollected()
@@ -95,7 +95,7 @@ public class MenuTests2 : GameTest
     }
 
     // ---------------------------------------------------------------------------------------------
-    // Job 8: missions
+    // Missions
 
     [Fact]
     public void MissionsPanelShowsThreeMissionsAndPlayingOneLoadsItsMap()
@@ -145,7 +145,7 @@ public class MenuTests2 : GameTest
     }
 
     // ---------------------------------------------------------------------------------------------
-    // Job 9: online
+    // Online
 
     [Fact]
     public void PlayOnlineListsTheLobbyRoomsAndJoinsOne()
@@ -270,7 +270,7 @@ public class MenuTests2 : GameTest
     }
 
     // ---------------------------------------------------------------------------------------------
-    // Job 10: the change-username panel and the name popup
+    // The change-username panel and the name popup
 
     /// <summary>
     /// The stand-in's sign-in always succeeds, so the panel is reached as a refused answer reaches
@@ -324,7 +324,7 @@ public class MenuTests2 : GameTest
     }
 
     // ---------------------------------------------------------------------------------------------
-    // Job 11: Back, Escape and the popups
+    // Back, Escape and the popups
 
     [Fact]
     public void BackAndEscapeWalkBackAndAskBeforeQuitting()
@@ -385,7 +385,7 @@ public class MenuTests2 : GameTest
     }
 
     // ---------------------------------------------------------------------------------------------
-    // Job 12: chat commands of a test build
+    // Chat commands of a test build
 
     [Fact]
     public void ChatCommandsWorkOnlyInATestBuild()

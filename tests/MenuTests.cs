@@ -3,7 +3,10 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Main menu jobs 1-6 of issue 6, run through the example's menu scene with real clicks.</summary>
+/// <summary>
+/// Main menu jobs: start, options, weapons shop, skins, armour shop and profile, run through the example's
+/// menu scene with real clicks.
+/// </summary>
 public class MenuTests : GameTest
 {
     static readonly AppId_t SkinsDlc = new AppId_t(1031300u);
@@ -46,7 +49,7 @@ public class MenuTests : GameTest
         Assert.DoesNotContain(Debug.Messages, m => m.StartsWith("Exception:"));
     }
 
-    // Job 1: start and guest sign-in.
+    // Start and guest sign-in.
     [Fact]
     public void GuestSignInShowsTheMainPanelAndTheUpBar()
     {
@@ -67,7 +70,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 1: the saved name, level, XP and cash come back; a level-up since the last visit tweens the level label.
+    // The saved name, level, XP and cash come back; a level-up since the last visit tweens the level label.
     [Fact]
     public void ReturnToTheMenuAfterALevelUpTweensTheLevelLabel()
     {
@@ -95,7 +98,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 2: options are saved and read back at the next start; the language buttons change the texts.
+    // Options are saved and read back at the next start; the language buttons change the texts.
     [Fact]
     public void OptionsAreSavedAndReadBackAtTheNextStart()
     {
@@ -142,7 +145,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 3: pick, buy, too little cash, equip to a slot taken from its holder, unequip; saved.
+    // Pick, buy, too little cash, equip to a slot taken from its holder, unequip; saved.
     [Fact]
     public void WeaponsShopBuysEquipsAndUnequips()
     {
@@ -192,7 +195,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 3: the equip panel shows each slot's weapon; slot three, then slot two taken from the Pistol.
+    // The equip panel shows each slot's weapon; slot three, then slot two taken from the Pistol.
     [Fact]
     public void EquipSlotsShowTheirWeaponsAndASlotHasOneWeapon()
     {
@@ -220,7 +223,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 3: a weapon over the player's level stays locked (no buy button) until the level is reached.
+    // A weapon over the player's level stays locked (no buy button) until the level is reached.
     [Fact]
     public void AWeaponOverThePlayersLevelStaysLocked()
     {
@@ -255,7 +258,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 4: skins need Steam, then the Skins DLC.
+    // Skins need Steam, then the Skins DLC.
     [Fact]
     public void SkinsNeedSteamAndTheSkinsDlc()
     {
@@ -277,7 +280,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 4: with the DLC the skin buttons show the skins or "Unlock Lvl N"; picking one changes the material, saved.
+    // With the DLC the skin buttons show the skins or "Unlock Lvl N"; picking one changes the material, saved.
     [Fact]
     public void SkinButtonsChangeTheModelsMaterialAndItIsSaved()
     {
@@ -311,7 +314,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 5: armour shop: pick, too little cash, buy, equip one per class; the character and avatar follow.
+    // Armour shop: pick, too little cash, buy, equip one per class; the character and avatar follow.
     [Fact]
     public void ArmourShopBuysAndEquipsOnePerClass()
     {
@@ -358,7 +361,7 @@ public class MenuTests : GameTest
         AssertRanClean();
     }
 
-    // Job 6: the profile panel shows level, XP, kills and cash.
+    // The profile panel shows level, XP, kills and cash.
     [Fact]
     public void ProfilePanelShowsLevelXpKillsAndCash()
     {

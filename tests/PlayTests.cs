@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 12: the player's movement and the weapons' shots, played through the example's map scenes.
+/// The player's movement and the weapons' shots, played through the example's map scenes.
 /// </summary>
 public class PlayTests : GameTest
 {

@@ -198,7 +198,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		
 		if (globalManagerInstance == null) {
 			if (globalManagerPrefab) {
-				globalManagerInstance = (GameObject)Instantiate(globalManagerPrefab, Vector3.zero, Quaternion.identity);
+				globalManagerInstance = Instantiate(globalManagerPrefab, Vector3.zero, Quaternion.identity);
 				DontDestroyOnLoad(globalManagerInstance);
 				
 				ZPlayerPrefs.Initialize ("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
@@ -207,7 +207,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		
 		if (voManagerInstance == null) {
 			if (voManagerPrefab) {
-				voManagerInstance = (GameObject)Instantiate(voManagerPrefab, Vector3.zero, Quaternion.identity);
+				voManagerInstance = Instantiate(voManagerPrefab, Vector3.zero, Quaternion.identity);
 				DontDestroyOnLoad(voManagerInstance);
 			}
 		}
@@ -1944,7 +1944,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		
 		//Instantiate table rows
 		for (int i = 0; i < allRooms.Length; i++) {
-			var row = Instantiate(roomListRow, Vector3.zero, Quaternion.identity) as GameObject;
+			var row = Instantiate(roomListRow, Vector3.zero, Quaternion.identity);
 			
 			row.transform.parent = parent;
 			row.transform.localPosition = new Vector3(0, -68 * i, 0);

@@ -279,8 +279,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 				
 				PhotonNetwork.offlineMode = !SteamUser.BLoggedOn();
 				
-				string name = SteamFriends.GetPersonaName();
-				GlobalManager.Instance.profile.PlayerName = name;
+				GlobalManager.Instance.profile.PlayerName = SteamFriends.GetPersonaName();
 				
 				currentLanguage = SteamApps.GetCurrentGameLanguage();
 				if (currentLanguage.ToLower().Contains("chinese")) {
@@ -947,17 +946,14 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		PlayerProfile profile = GlobalManager.Instance.profile;
 		
 		if (profile.LevelGiftCollected < profile.Level) {
-			string levelUpMsg = "LevelUp" + (profile.LevelGiftCollected + 1);
-			giftManager.AddGift((levelUpMsg).GetHashCode(),
+			giftManager.AddGift(("LevelUp" + (profile.LevelGiftCollected + 1)).GetHashCode(),
 			                    ScriptLocalization.Get("Congratulations for Level") + " " + (profile.LevelGiftCollected + 1) + "!",
 			                    0, 500 + 100 * (profile.LevelGiftCollected + 1), Gift_CollectLevelUpReward);
 		}
 		
-		DateTime currentTime = DateTime.Now;
-		int day = currentTime.DayOfYear;
+		int day = DateTime.Now.DayOfYear;
 		if (profile.DailyGiftDayOfYear != day) {
-			string dailyGiftMsg = "DailyGift";
-			giftManager.AddGift(dailyGiftMsg.GetHashCode(),
+			giftManager.AddGift("DailyGift".GetHashCode(),
 			                    ScriptLocalization.Get("Daily gift") + "!",
 			                    500 + day % 3 * 100, 1000 + day % 3 * 500, Gift_CollectDailyGiftReward);
 		}
@@ -989,8 +985,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 	
 	public static void Gift_CollectDailyGiftReward(GiftManager.Gift gift) {
 		PlayerProfile profile = GlobalManager.Instance.profile;
-		DateTime time = DateTime.Now;
-		profile.DailyGiftDayOfYear = time.DayOfYear;
+		profile.DailyGiftDayOfYear = DateTime.Now.DayOfYear;
 		profile.AddCash(gift.cashReward);
 		profile.AddXp(gift.xpReward);
 		profile.SaveData();

@@ -1720,7 +1720,6 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		else if (buttonName == "EquipButton") {
 			PlayerProfile profile = GlobalManager.Instance.profile;
 			PlayerProfile.ProfileArmor selectedProfArmor = profile.armors[selectedArmor];
-			ArmorInfo selectedArmorInfo = GlobalDefines.GetArmorInfo(selectedProfArmor.armorName);
 			
 			if (selectedProfArmor.upgrade > 0) {
 				foreach (PlayerProfile.ProfileArmor prfArmor in profile.armors) {

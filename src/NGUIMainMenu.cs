@@ -362,11 +362,11 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		}
 		invertYAxisToggle.value = invertYAxis;
 
-		bool antialising = false;
+		bool antialiasing = false;
 		if (PlayerPrefs.HasKey("Antialiasing")) {
-			antialising = PlayerPrefs.GetInt("Antialiasing", 0) > 0;
+			antialiasing = PlayerPrefs.GetInt("Antialiasing", 0) > 0;
 		}
-		antialisingToggle.value = antialising;
+		antialisingToggle.value = antialiasing;
 
 		bool joystickLeft = true;
 		if (PlayerPrefs.HasKey("JoystickLeft")) {

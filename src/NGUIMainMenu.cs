@@ -693,8 +693,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 			else {
 				selectedRoomsCache.Clear();
 				
-				RoomInfo[] allRooms = PhotonNetwork.GetRoomList();
-				foreach (RoomInfo roomInfo in allRooms) {
+				foreach (RoomInfo roomInfo in PhotonNetwork.GetRoomList()) {
 					if (roomInfo.playerCount < roomInfo.maxPlayers) {
 						selectedRoomsCache.Add(roomInfo);
 					}

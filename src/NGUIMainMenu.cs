@@ -198,7 +198,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		
 		if (globalManagerInstance == null) {
 			if (globalManagerPrefab) {
-				globalManagerInstance = (GameObject)Instantiate(globalManagerPrefab, Vector3.zero, Quaternion.identity);
+				globalManagerInstance = Instantiate(globalManagerPrefab, Vector3.zero, Quaternion.identity);
 				DontDestroyOnLoad(globalManagerInstance);
 				
 				ZPlayerPrefs.Initialize ("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
@@ -207,7 +207,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		
 		if (voManagerInstance == null) {
 			if (voManagerPrefab) {
-				voManagerInstance = (GameObject)Instantiate(voManagerPrefab, Vector3.zero, Quaternion.identity);
+				voManagerInstance = Instantiate(voManagerPrefab, Vector3.zero, Quaternion.identity);
 				DontDestroyOnLoad(voManagerInstance);
 			}
 		}
@@ -279,8 +279,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 				
 				PhotonNetwork.offlineMode = !SteamUser.BLoggedOn();
 				
-				string name = SteamFriends.GetPersonaName();
-				GlobalManager.Instance.profile.PlayerName = name;
+				GlobalManager.Instance.profile.PlayerName = SteamFriends.GetPersonaName();
 				
 				currentLanguage = SteamApps.GetCurrentGameLanguage();
 				if (currentLanguage.ToLower().Contains("chinese")) {
@@ -363,11 +362,11 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		}
 		invertYAxisToggle.value = invertYAxis;
 
-		bool antialising = false;
+		bool antialiasing = false;
 		if (PlayerPrefs.HasKey("Antialiasing")) {
-			antialising = PlayerPrefs.GetInt("Antialiasing", 0) > 0;
+			antialiasing = PlayerPrefs.GetInt("Antialiasing", 0) > 0;
 		}
-		antialisingToggle.value = antialising;
+		antialisingToggle.value = antialiasing;
 
 		bool joystickLeft = true;
 		if (PlayerPrefs.HasKey("JoystickLeft")) {
@@ -694,8 +693,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 			else {
 				selectedRoomsCache.Clear();
 				
-				RoomInfo[] allRooms = PhotonNetwork.GetRoomList();
-				foreach (RoomInfo roomInfo in allRooms) {
+				foreach (RoomInfo roomInfo in PhotonNetwork.GetRoomList()) {
 					if (roomInfo.playerCount < roomInfo.maxPlayers) {
 						selectedRoomsCache.Add(roomInfo);
 					}
@@ -947,17 +945,14 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		PlayerProfile profile = GlobalManager.Instance.profile;
 		
 		if (profile.LevelGiftCollected < profile.Level) {
-			string levelUpMsg = "LevelUp" + (profile.LevelGiftCollected + 1);
-			giftManager.AddGift((levelUpMsg).GetHashCode(),
+			giftManager.AddGift(("LevelUp" + (profile.LevelGiftCollected + 1)).GetHashCode(),
 			                    ScriptLocalization.Get("Congratulations for Level") + " " + (profile.LevelGiftCollected + 1) + "!",
 			                    0, 500 + 100 * (profile.LevelGiftCollected + 1), Gift_CollectLevelUpReward);
 		}
 		
-		DateTime currentTime = DateTime.Now;
-		int day = currentTime.DayOfYear;
+		int day = DateTime.Now.DayOfYear;
 		if (profile.DailyGiftDayOfYear != day) {
-			string dailyGiftMsg = "DailyGift";
-			giftManager.AddGift(dailyGiftMsg.GetHashCode(),
+			giftManager.AddGift("DailyGift".GetHashCode(),
 			                    ScriptLocalization.Get("Daily gift") + "!",
 			                    500 + day % 3 * 100, 1000 + day % 3 * 500, Gift_CollectDailyGiftReward);
 		}
@@ -989,8 +984,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 	
 	public static void Gift_CollectDailyGiftReward(GiftManager.Gift gift) {
 		PlayerProfile profile = GlobalManager.Instance.profile;
-		DateTime time = DateTime.Now;
-		profile.DailyGiftDayOfYear = time.DayOfYear;
+		profile.DailyGiftDayOfYear = DateTime.Now.DayOfYear;
 		profile.AddCash(gift.cashReward);
 		profile.AddXp(gift.xpReward);
 		profile.SaveData();
@@ -1725,7 +1719,6 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		else if (buttonName == "EquipButton") {
 			PlayerProfile profile = GlobalManager.Instance.profile;
 			PlayerProfile.ProfileArmor selectedProfArmor = profile.armors[selectedArmor];
-			ArmorInfo selectedArmorInfo = GlobalDefines.GetArmorInfo(selectedProfArmor.armorName);
 			
 			if (selectedProfArmor.upgrade > 0) {
 				foreach (PlayerProfile.ProfileArmor prfArmor in profile.armors) {
@@ -1944,7 +1937,7 @@ public class NGUIMainMenu : Photon.MonoBehaviour {
 		
 		//Instantiate table rows
 		for (int i = 0; i < allRooms.Length; i++) {
-			var row = Instantiate(roomListRow, Vector3.zero, Quaternion.identity) as GameObject;
+			var row = Instantiate(roomListRow, Vector3.zero, Quaternion.identity);
 			
 			row.transform.parent = parent;
 			row.transform.localPosition = new Vector3(0, -68 * i, 0);

@@ -17,7 +17,7 @@ namespace AntiCheatTools.CheatDetection
         public static event CheatDetectedHandler OnDetectSpeedModifications;
         public static event CheatDetectedHandler OnDetectAssemblyInjections;
 
-        public static bool IsDetectingMemoryModifcation
+        public static bool IsDetectingMemoryModification
         {
             get { return OnDetectMemoryModification != null; }
         }

@@ -122,7 +122,7 @@ namespace AntiCheatTools.ProtectedTypes
                 mValue = (char)(mFake ^ key);
             if (mFake != (ushort)(mValue ^ key))
             {
-                if (CheatDetector.IsDetectingMemoryModifcation)
+                if (CheatDetector.IsDetectingMemoryModification)
                     CheatDetector.DetectMemoryModification(GetType());
             }
         }

@@ -247,7 +247,7 @@ namespace AntiCheatTools.ProtectedTypes
                 mValue = CalcDecimal(mFake, key);
             if (mFake != CalcDecimal(mValue, key))
             {
-                if (CheatDetector.IsDetectingMemoryModifcation)
+                if (CheatDetector.IsDetectingMemoryModification)
                     CheatDetector.DetectMemoryModification(GetType());
             }
         }

@@ -120,7 +120,7 @@ namespace AntiCheatTools.ProtectedTypes
                 mValue = CalcDouble(mFake, key);
             if (!mFake.Equals(CalcDouble(mValue, key)))
             {
-                if (CheatDetector.IsDetectingMemoryModifcation)
+                if (CheatDetector.IsDetectingMemoryModification)
                     CheatDetector.DetectMemoryModification(GetType());
             }
         }

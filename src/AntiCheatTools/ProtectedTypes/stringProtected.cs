@@ -123,7 +123,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             // The decoy check reports only when the detector is enabled. A mismatch never throws,
             // and the decrypted value is still returned to the caller.
-            if (mFake != CalcString(mValue, key) && CheatDetector.IsDetectingMemoryModifcation) CheatDetector.DetectMemoryModification(GetType());
+            if (mFake != CalcString(mValue, key) && CheatDetector.IsDetectingMemoryModification) CheatDetector.DetectMemoryModification(GetType());
         }
         //! Get key, if onSet is called, a new key is selected for payload calculation
         private string GetKey(bool onSet = false)

@@ -83,7 +83,7 @@ namespace AntiCheatTools.ProtectedTypes
         {
             // A default instance, which no constructor encrypted, holds zero in both fields: it is an encrypted zero from now on
             if (mValue == 0 && mFake == 0) mValue = mFake ^ key;
-            if (mFake != (mValue ^ key) && CheatDetector.IsDetectingMemoryModifcation) CheatDetector.DetectMemoryModification(GetType());
+            if (mFake != (mValue ^ key) && CheatDetector.IsDetectingMemoryModification) CheatDetector.DetectMemoryModification(GetType());
         }
         //! Get key, if onSet is called, a new key is selected for payload calculation
         private UInt32 GetKey(bool onSet = false)

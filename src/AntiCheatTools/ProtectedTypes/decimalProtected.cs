@@ -108,7 +108,7 @@ namespace AntiCheatTools.ProtectedTypes
                 mKeys = null;
             mIndex = (++sIndex) % (sAllowRuntimeKeysUpdate ? mKeys.Length : KEYS.Length);
             mFake = (decimal)value;
-            mValue = (decimal)CalcDecimal(mFake, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
+            mValue = CalcDecimal(mFake, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
         }
 
         public decimalProtected(int value)
@@ -122,7 +122,7 @@ namespace AntiCheatTools.ProtectedTypes
                 mKeys = null;
             mIndex = (++sIndex) % (sAllowRuntimeKeysUpdate ? mKeys.Length : KEYS.Length);
             mFake = (decimal)value;
-            mValue = (decimal)CalcDecimal(mFake, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
+            mValue = CalcDecimal(mFake, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace AntiCheatTools.ProtectedTypes
                 mKeys = null;
             mIndex = (++sIndex) % (sAllowRuntimeKeysUpdate ? mKeys.Length : KEYS.Length);
             mFake = new decimal(bits);
-            mValue = (decimal)CalcDecimal(mFake, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
+            mValue = CalcDecimal(mFake, (sAllowRuntimeKeysUpdate ? mKeys : KEYS)[mIndex]);
         }
 
         public decimalProtected(long value)

@@ -94,11 +94,11 @@ namespace AntiCheatTools.ProtectedTypes
         /// </summary>
         static void PrivateUpdateKeys()
         {
-            byte[] truKeys = new byte[128 * KEYS.Length];
-            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(truKeys);
+            byte[] randomBytes = new byte[128 * KEYS.Length];
+            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(randomBytes);
             for (int i = 0; i < KEYS.Length; ++i)
             {
-                KEYS[i] = BitConverter.ToChar(truKeys, i * 128);
+                KEYS[i] = BitConverter.ToChar(randomBytes, i * 128);
             }
         }
 

@@ -214,12 +214,12 @@ namespace AntiCheatTools.ProtectedTypes
         /// </summary>
         static void PrivateUpdateKeys()
         {
-            byte[] truKeys = new byte[128 * KEYS.Length];
+            byte[] randomBytes = new byte[128 * KEYS.Length];
             System.Random rand = new System.Random();
-            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(truKeys);
+            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(randomBytes);
             for (int i = 0; i < KEYS.Length; ++i)
             {
-                int[] bits = Enumerable.Range(0, 4).Select(x => BitConverter.ToInt32(truKeys, i * 128 + x * 32)).ToArray();
+                int[] bits = Enumerable.Range(0, 4).Select(x => BitConverter.ToInt32(randomBytes, i * 128 + x * 32)).ToArray();
                 // The flags word is replaced with either 0 or only the sign bit, so every key has
                 // scale 0 and new decimal(bits) accepts it. System.Random only chooses the sign.
                 bits[3] = rand.Next(0, 2) == 1 ? int.MinValue : 0;

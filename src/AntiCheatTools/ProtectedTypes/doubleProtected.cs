@@ -96,11 +96,11 @@ namespace AntiCheatTools.ProtectedTypes
 
         static void PrivateUpdateKeys()
         {
-            byte[] truKeys = new byte[128 * KEYS.Length];
-            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(truKeys);
+            byte[] randomBytes = new byte[128 * KEYS.Length];
+            using (var rng = new RNGCryptoServiceProvider()) rng.GetBytes(randomBytes);
             for (int i = 0; i < KEYS.Length; ++i)
             {
-                KEYS[i] = BitConverter.ToDouble(truKeys, i * 128);
+                KEYS[i] = BitConverter.ToDouble(randomBytes, i * 128);
             }
         }
 

@@ -439,7 +439,7 @@ public class WeaponManager : MonoBehaviour
         if (_weaponScript != null)
         {
             // DontRequireReceiver keeps this silent when no parent handles EnableAutoAim.
-            gameObject.SendMessageUpwards("EnableAutoAim", (object)_weaponScript.AutoAimEnable, SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessageUpwards("EnableAutoAim", _weaponScript.AutoAimEnable, SendMessageOptions.DontRequireReceiver);
         }
     }
 

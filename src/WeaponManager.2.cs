@@ -60,7 +60,7 @@ public class WeaponManager : MonoBehaviour
         availableWeapons = new List<WeaponScript>(allWeapons);
     }
 
-    private WeaponScript FindWeaponGO(string weaponName)
+    private WeaponScript FindWeapon(string weaponName)
     {
         WeaponScript _weaponScript = null;
         for (int i = 0; i < allWeapons.Count; i++)
@@ -136,7 +136,7 @@ public class WeaponManager : MonoBehaviour
 
         PlayerProfile.ProfileWeapon _playerProfileWeapon0 = primaryWeapon >= 0 ? _playerProfile.weapons[primaryWeapon] : null;
         WeaponInfo                  _weaponInfo0 = primaryWeapon >= 0 ? GlobalDefines.GetWeaponInfo(_playerProfileWeapon0.weaponName) : null;
-        WeaponScript _equippedWeaponScript0 = primaryWeapon >= 0 ? FindWeaponGO(_playerProfileWeapon0.weaponName) : null;
+        WeaponScript _equippedWeaponScript0 = primaryWeapon >= 0 ? FindWeapon(_playerProfileWeapon0.weaponName) : null;
         if (_equippedWeaponScript0 != null)
         {
             if (_weaponInfo0 != null)
@@ -147,7 +147,7 @@ public class WeaponManager : MonoBehaviour
 
         PlayerProfile.ProfileWeapon _playerProfileWeapon1 = secondaryWeapon >= 0 ? _playerProfile.weapons[secondaryWeapon] : null;
         WeaponInfo _weaponInfo1 = secondaryWeapon >= 0 ? GlobalDefines.GetWeaponInfo(_playerProfileWeapon1.weaponName) : null;
-        WeaponScript _equippedWeaponScript1 = secondaryWeapon >= 0 ? FindWeaponGO(_playerProfileWeapon1.weaponName) : null;
+        WeaponScript _equippedWeaponScript1 = secondaryWeapon >= 0 ? FindWeapon(_playerProfileWeapon1.weaponName) : null;
         if (_equippedWeaponScript1 != null)
         {
             if (_weaponInfo1 != null)
@@ -158,7 +158,7 @@ public class WeaponManager : MonoBehaviour
 
         PlayerProfile.ProfileWeapon _playerProfileWeapon2 = knife >= 0 ? _playerProfile.weapons[knife] : null;
         WeaponInfo _weaponInfo2 = knife >= 0 ? GlobalDefines.GetWeaponInfo(_playerProfileWeapon2.weaponName) : null;
-        WeaponScript _equippedWeaponScript2 = knife >= 0 ? FindWeaponGO(_playerProfileWeapon2.weaponName) : null;
+        WeaponScript _equippedWeaponScript2 = knife >= 0 ? FindWeapon(_playerProfileWeapon2.weaponName) : null;
         if (_equippedWeaponScript2 != null)
         {
             if (_weaponInfo2 != null)
@@ -168,7 +168,7 @@ public class WeaponManager : MonoBehaviour
         }
 
         // If the equipped knife is itself named "Knife", it is listed twice.
-        WeaponScript _knifeWeaponScript = FindWeaponGO("Knife");
+        WeaponScript _knifeWeaponScript = FindWeapon("Knife");
         if (_knifeWeaponScript != null)
         {
             availableWeapons.Add(_knifeWeaponScript);

@@ -184,18 +184,18 @@ public class WeaponManager : MonoBehaviour
     public void SetWeapon(string weaponName)
     {
         // A name that is not found falls back to index 0.
-        int     _wi = 0;
+        int     _weaponIndex = 0;
         for (int i = 0; i < availableWeapons.Count; i++)
         {
             WeaponScript    _weaponScript = availableWeapons[i];
             if (_weaponScript.name.CompareTo(weaponName) == 0)
             {
-                _wi = i;
+                _weaponIndex = i;
                 break;
             }
         }
 
-        if (_wi >= 0)
+        if (_weaponIndex >= 0)
         {
             // TakeFirstWeapon does not hide the previous weapon, so everything is deactivated
             // first.
@@ -204,8 +204,8 @@ public class WeaponManager : MonoBehaviour
             for (int i = 0; i < availableWeapons.Count; i++)
                 availableWeapons[i].gameObject.SetActive(false);
 
-            TakeFirstWeapon(availableWeapons[_wi].gameObject);
-            index = _wi;
+            TakeFirstWeapon(availableWeapons[_weaponIndex].gameObject);
+            index = _weaponIndex;
         }
     }
 

@@ -34,8 +34,8 @@ public class LadderPlayer : MonoBehaviour
 	
 	void OnTriggerExit(Collider other) 
     {
-		// Only leaving the ladder that is currently latched releases it; currentLadder is null
-		// while unlatched, so this access throws then.
+		// Only leaving the ladder that is currently latched releases it; trigger is false while
+		// unlatched, so currentLadder (then null) is not read.
 		if (other.tag == "Ladder" && trigger && other.gameObject == currentLadder.gameObject)
         {
             UnlatchLadder ();

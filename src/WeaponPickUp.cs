@@ -157,7 +157,7 @@ public class WeaponPickUp : MonoBehaviour
                     // set message timeout
                     timer.Add(messageTimeOut);
                 }
-                // This is not else-if. pickUpStyle is never assigned in the shown code, so it
+                // This is not else-if. pickUpStyle is never assigned, so it
                 // keeps its default value, Add.
                 if (pickUpStyle == PickUpStyle.Add)
                 {

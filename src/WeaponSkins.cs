@@ -29,10 +29,10 @@ public class WeaponSkins : MonoBehaviour
 		// under the same key.
 		if (!isMine && WeaponName.Length > 0)
 		{
-			PlayerNetworkController plCt = transform.root.GetComponent<PlayerNetworkController>();
-			if (plCt && plCt.photonView)
+			PlayerNetworkController networkController = transform.root.GetComponent<PlayerNetworkController>();
+			if (networkController && networkController.photonView)
 			{
-				PhotonPlayer Owner = plCt.photonView.owner;
+				PhotonPlayer Owner = networkController.photonView.owner;
 				if (Owner != null)
 				{
 					if (Owner.CustomProperties["WeaponSkin" + WeaponName] != null)

@@ -23,8 +23,8 @@ public GameObject	ladderBottom;
 		// needs a LadderPlayer.
 		if (other.transform.root.tag == "Player")
         {
-            LadderPlayer lp = other.transform.root.GetComponent<LadderPlayer>();
-            lp.LatchLadder(this);
+            LadderPlayer ladderPlayer = other.transform.root.GetComponent<LadderPlayer>();
+            ladderPlayer.LatchLadder(this);
         }
 		
 	}

@@ -13,12 +13,12 @@ namespace I2
 			// coroutines keep running.
 			if (mInstance == null) 
 			{
-				GameObject obj = new GameObject("_Coroutiner");
-				obj.hideFlags |= HideFlags.HideAndDontSave;
-				mInstance = obj.AddComponent<CoroutineManager>();	
+				GameObject host = new GameObject("_Coroutiner");
+				host.hideFlags |= HideFlags.HideAndDontSave;
+				mInstance = host.AddComponent<CoroutineManager>();	
 
 				if (Application.isPlaying)
-					DontDestroyOnLoad (obj);
+					DontDestroyOnLoad (host);
 			}
 
 			return mInstance.StartCoroutine(coroutine);

@@ -14,9 +14,9 @@ namespace I2.Loc
 				// the scene.
 				if (mInstance == null)
 				{
-					GameObject obj = new GameObject("GoogleTranslation");
-					obj.hideFlags |= HideFlags.HideAndDontSave;
-					mInstance = obj.AddComponent<CoroutineManager> ();
+					GameObject host = new GameObject("GoogleTranslation");
+					host.hideFlags |= HideFlags.HideAndDontSave;
+					mInstance = host.AddComponent<CoroutineManager> ();
 				}
 				return mInstance;
 			}

@@ -60,7 +60,7 @@ public class WeaponManager : MonoBehaviour
         availableWeapons = new List<WeaponScript>(allWeapons);
     }
 
-    private WeaponScript FindWeaponGO(string weaponName)
+    private WeaponScript FindWeapon(string weaponName)
     {
         WeaponScript _weaponScript = null;
         for (int i = 0; i < allWeapons.Count; i++)
@@ -136,7 +136,7 @@ public class WeaponManager : MonoBehaviour
 
         PlayerProfile.ProfileWeapon _playerProfileWeapon0 = primaryWeapon >= 0 ? _playerProfile.weapons[primaryWeapon] : null;
         WeaponInfo                  _weaponInfo0 = primaryWeapon >= 0 ? GlobalDefines.GetWeaponInfo(_playerProfileWeapon0.weaponName) : null;
-        WeaponScript _equippedWeaponScript0 = primaryWeapon >= 0 ? FindWeaponGO(_playerProfileWeapon0.weaponName) : null;
+        WeaponScript _equippedWeaponScript0 = primaryWeapon >= 0 ? FindWeapon(_playerProfileWeapon0.weaponName) : null;
         if (_equippedWeaponScript0 != null)
         {
             if (_weaponInfo0 != null)
@@ -147,7 +147,7 @@ public class WeaponManager : MonoBehaviour
 
         PlayerProfile.ProfileWeapon _playerProfileWeapon1 = secondaryWeapon >= 0 ? _playerProfile.weapons[secondaryWeapon] : null;
         WeaponInfo _weaponInfo1 = secondaryWeapon >= 0 ? GlobalDefines.GetWeaponInfo(_playerProfileWeapon1.weaponName) : null;
-        WeaponScript _equippedWeaponScript1 = secondaryWeapon >= 0 ? FindWeaponGO(_playerProfileWeapon1.weaponName) : null;
+        WeaponScript _equippedWeaponScript1 = secondaryWeapon >= 0 ? FindWeapon(_playerProfileWeapon1.weaponName) : null;
         if (_equippedWeaponScript1 != null)
         {
             if (_weaponInfo1 != null)
@@ -158,7 +158,7 @@ public class WeaponManager : MonoBehaviour
 
         PlayerProfile.ProfileWeapon _playerProfileWeapon2 = knife >= 0 ? _playerProfile.weapons[knife] : null;
         WeaponInfo _weaponInfo2 = knife >= 0 ? GlobalDefines.GetWeaponInfo(_playerProfileWeapon2.weaponName) : null;
-        WeaponScript _equippedWeaponScript2 = knife >= 0 ? FindWeaponGO(_playerProfileWeapon2.weaponName) : null;
+        WeaponScript _equippedWeaponScript2 = knife >= 0 ? FindWeapon(_playerProfileWeapon2.weaponName) : null;
         if (_equippedWeaponScript2 != null)
         {
             if (_weaponInfo2 != null)
@@ -168,7 +168,7 @@ public class WeaponManager : MonoBehaviour
         }
 
         // If the equipped knife is itself named "Knife", it is listed twice.
-        WeaponScript _knifeWeaponScript = FindWeaponGO("Knife");
+        WeaponScript _knifeWeaponScript = FindWeapon("Knife");
         if (_knifeWeaponScript != null)
         {
             availableWeapons.Add(_knifeWeaponScript);
@@ -184,18 +184,18 @@ public class WeaponManager : MonoBehaviour
     public void SetWeapon(string weaponName)
     {
         // A name that is not found falls back to index 0.
-        int     _wi = 0;
+        int     _weaponIndex = 0;
         for (int i = 0; i < availableWeapons.Count; i++)
         {
             WeaponScript    _weaponScript = availableWeapons[i];
             if (_weaponScript.name.CompareTo(weaponName) == 0)
             {
-                _wi = i;
+                _weaponIndex = i;
                 break;
             }
         }
 
-        if (_wi >= 0)
+        if (_weaponIndex >= 0)
         {
             // TakeFirstWeapon does not hide the previous weapon, so everything is deactivated
             // first.
@@ -204,8 +204,8 @@ public class WeaponManager : MonoBehaviour
             for (int i = 0; i < availableWeapons.Count; i++)
                 availableWeapons[i].gameObject.SetActive(false);
 
-            TakeFirstWeapon(availableWeapons[_wi].gameObject);
-            index = _wi;
+            TakeFirstWeapon(availableWeapons[_weaponIndex].gameObject);
+            index = _weaponIndex;
         }
     }
 
@@ -439,7 +439,7 @@ public class WeaponManager : MonoBehaviour
         if (_weaponScript != null)
         {
             // DontRequireReceiver keeps this silent when no parent handles EnableAutoAim.
-            gameObject.SendMessageUpwards("EnableAutoAim", (object)_weaponScript.AutoAimEnable, SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessageUpwards("EnableAutoAim", _weaponScript.AutoAimEnable, SendMessageOptions.DontRequireReceiver);
         }
     }
 

@@ -338,46 +338,46 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public static string GetWeaponFromWeaponMode(bool player = true, bool includeRpg = false)
     {
-        string choise = weapons[1];
+        string choice = weapons[1];
         if (gameWeaponMode.Contains("All weapons"))
         {
             if (player)
-                choise = weapons[1];
+                choice = weapons[1];
             else
-                choise = weapons[Random.Range(0, weapons.Length - (includeRpg ? 0 : 1))];
+                choice = weapons[Random.Range(0, weapons.Length - (includeRpg ? 0 : 1))];
         }
         else if (gameWeaponMode.Contains("Rand"))
         {
             if (player)
-                choise = weapons[Random.Range(0, weapons.Length)];
+                choice = weapons[Random.Range(0, weapons.Length)];
             else
-                choise = weapons[Random.Range(0, weapons.Length - 1)];
+                choice = weapons[Random.Range(0, weapons.Length - 1)];
         }
         else if (gameWeaponMode.Contains("RPG"))
         {
-            choise = weapons[5];
+            choice = weapons[5];
         }
         else if (gameWeaponMode.Contains("Sniper"))
         {
-            choise = weapons[4];
+            choice = weapons[4];
         }
         else if (gameWeaponMode.Contains("Machine gun"))
         {
-            choise = weapons[2];
+            choice = weapons[2];
         }
         else if (gameWeaponMode.Contains("Pistol"))
         {
-            choise = weapons[0];
+            choice = weapons[0];
         }
         else if (gameWeaponMode.Contains("Impossible"))
         {
             if (player)
-                choise = weapons[Random.Range(0, weapons.Length)];
+                choice = weapons[Random.Range(0, weapons.Length)];
             else
-                choise = weapons[5];
+                choice = weapons[5];
         }
         
-        return choise;
+        return choice;
     }
 
     /// <summary>

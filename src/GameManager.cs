@@ -393,24 +393,24 @@ public class GameManager : MonoBehaviour {
         float minDistance = 15;
         foreach (Transform spawnpoint in spawnpoints)
         {
-            bool canSpawn = true;
-            bool canSpawn2 = true;
+            bool outsideFarDistance = true;
+            bool outsideMinDistance = true;
             for (int i = 0; i < players.Count; i++) {
                 if (players[i].shooter == null)
                     continue;
                 if (Vector3.Distance(spawnpoint.position, players[i].shooter.transform.position) < minDistance) {
-                    canSpawn = false;
-                    canSpawn2 = false;
+                    outsideFarDistance = false;
+                    outsideMinDistance = false;
                     break;
                 }
                 if (Vector3.Distance(spawnpoint.position, players[i].shooter.transform.position) < farDistance) {
-                    canSpawn = false;
+                    outsideFarDistance = false;
                 }
             }
-            if (canSpawn) {
+            if (outsideFarDistance) {
                 freeSpawnpointsFar.Add(spawnpoint);
             }
-            if (canSpawn2) {
+            if (outsideMinDistance) {
                 freeSpawnpoints.Add(spawnpoint);
             }
         }

@@ -194,20 +194,20 @@ public class GameManager : MonoBehaviour {
             if (gameMode == "TDM" || missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.TEAM_DEATHMATCH)
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.team_1.spawnPoints);
-                myPlayer.shooter = (GameObject)Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                myPlayer.shooter = Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 myPlayer.shooter.name = myPlayer.name;
             }
             else
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.allSpawnPoints);
-                myPlayer.shooter = (GameObject)Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                myPlayer.shooter = Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 myPlayer.shooter.name = myPlayer.name;
             }
         }
         else
         {
             Transform spawnpoint = GetFreeSpawnPoint(room.team_2.spawnPoints);
-            myPlayer.shooter = (GameObject)Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+            myPlayer.shooter = Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
             myPlayer.shooter.name = myPlayer.name;
         }
 
@@ -243,20 +243,20 @@ public class GameManager : MonoBehaviour {
             if (gameMode == "TDM" || missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.TEAM_DEATHMATCH)
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.team_1.spawnPoints);
-                aiPlayer.shooter = (GameObject)Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                aiPlayer.shooter = Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 aiPlayer.shooter.name = aiPlayer.name;
             }
             else
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.allSpawnPoints);
-                aiPlayer.shooter = (GameObject)Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                aiPlayer.shooter = Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 aiPlayer.shooter.name = aiPlayer.name;
             }
         }
         else
         {
             Transform spawnpoint = GetFreeSpawnPoint(room.team_2.spawnPoints);
-            aiPlayer.shooter = (GameObject)Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+            aiPlayer.shooter = Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
             aiPlayer.shooter.name = aiPlayer.name;
         }
         

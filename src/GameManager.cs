@@ -264,7 +264,7 @@ public class GameManager : MonoBehaviour {
         // chosen; otherwise a roll above 75 (24 of 0..99) allows it.
         aiPlayer.shooter.BroadcastMessage("SetWeapon", GetWeaponFromWeaponMode(false, missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.KILL_ENEMIES || Random.Range(0,100) > 75));
         // Name tags are shown only over Team A bots.
-        aiPlayer.shooter.GetComponent<DrawPlayerName>().enabled = (aiPlayer.teamName == room.team_1.teamName) ? true : false;
+        aiPlayer.shooter.GetComponent<DrawPlayerName>().enabled = aiPlayer.teamName == room.team_1.teamName;
 
         AIController.AiDifficulty diff = AIController.AiDifficulty.NORMAL;
         if (gameWeaponMode.Contains("Chaos") || gameWeaponMode.Contains("Impossible"))

@@ -83,8 +83,8 @@ public class GameInput : MonoBehaviour {
 			// non-finite.
 			float width = (float)Screen.width / Screen.dpi;
 			float height = (float)Screen.height / Screen.dpi;
-			float num = Mathf.Sqrt(Mathf.Pow(width, 2f) + Mathf.Pow(height, 2f));
-			screenFactor = num / 6f;
+			float diagonal = Mathf.Sqrt(Mathf.Pow(width, 2f) + Mathf.Pow(height, 2f));
+			screenFactor = diagonal / 6f;
 			
 			if (screenFactor > 1f)
 			{

@@ -374,20 +374,12 @@ public class GameInput : MonoBehaviour {
 	/// </summary>
 	public static float GetMoveAxisVertical()
 	{
-		float axis;
-		
-		axis = Input.GetAxis("Vertical") + Input.GetAxis("Vertical2");
-	
-		return axis;
+		return Input.GetAxis("Vertical") + Input.GetAxis("Vertical2");
 	}
 	
 	public static float GetMoveAxisHorizontal()
 	{
-		float axis;
-		
-		axis = Input.GetAxis("Horizontal") + Input.GetAxis("Horizontal2");
-	
-		return axis;
+		return Input.GetAxis("Horizontal") + Input.GetAxis("Horizontal2");
 	}
 	
 	public static float GetRotateAxisX()

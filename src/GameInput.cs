@@ -630,7 +630,7 @@ public class GameInput : MonoBehaviour {
 			{
 				GameInput.UIWeaponIcon icon = Instance.weaponIcons[i];
 				
-				// Exact ordinal-style comparison; a null weaponName in an icon entry throws here.
+				// Culture-sensitive comparison; a null weaponName in an icon entry throws here.
 				if (icon.weaponName.CompareTo(weaponName) == 0)
 				{
 					// The cast yields null for textures that are not Texture2D, which clears the

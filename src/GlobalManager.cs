@@ -84,8 +84,8 @@ public class GlobalManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Does nothing when Steam is not initialised. Every entry whose name matches exactly (ordinal
-    /// CompareTo) is checked, so duplicate names would set several keys.
+    /// Does nothing when Steam is not initialised. Every entry whose name matches exactly (the
+    /// culture-sensitive CompareTo) is checked, so duplicate names would set several keys.
     /// </summary>
     public static void UnlockAchievement( string name ) {
 

@@ -127,7 +127,7 @@ public class PlayerProfile : MonoBehaviour {
 	[NonSerialized]		public bool					foundLeaderboard;
 	private CallResult<LeaderboardFindResult_t> m_KillsLeaderboardFindResult;
 	[NonSerialized]		public SteamLeaderboard_t	killsLeaderboard;
-	[NonSerialized]		public bool					foundLeaderboard2;
+	[NonSerialized]		public bool					foundKillsLeaderboard;
 
 	private bool						m_bRequestedStats;
 	protected Callback<UserStatsReceived_t> m_UserStatsReceived;
@@ -178,11 +178,11 @@ public class PlayerProfile : MonoBehaviour {
 	
 	private void OnKillsLeaderboardFind(LeaderboardFindResult_t pCallback, bool bIOFailure) {
 		if (bIOFailure || pCallback.m_bLeaderboardFound == 0) {
-			foundLeaderboard2 = false;
+			foundKillsLeaderboard = false;
 		}
 		else {
 			killsLeaderboard = pCallback.m_hSteamLeaderboard;
-			foundLeaderboard2 = true;
+			foundKillsLeaderboard = true;
 		}
 	}
 
@@ -609,7 +609,7 @@ public class PlayerProfile : MonoBehaviour {
 			SteamUserStats.UploadLeaderboardScore(this.leaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, GetLevel(), null, 0);
 		}
 		
-		if (SteamManager.Initialized && foundLeaderboard2 && dirtyKills) {
+		if (SteamManager.Initialized && foundKillsLeaderboard && dirtyKills) {
 			SteamUserStats.UploadLeaderboardScore(this.killsLeaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, TotalKills, null, 0);
 		}
 		

@@ -96,7 +96,7 @@ public class SteamTests : GameTest
         UseSteam("Tester");
         StartMenu();
         PlayerProfile profile = GlobalManager.Instance.profile;
-        Assert.True(profile.foundLeaderboard && profile.foundLeaderboard2);
+        Assert.True(profile.foundLeaderboard && profile.foundKillsLeaderboard);
         SteamUserStats.SetStat("stat_cash", 42);
 
         profile.AddXp(3500);

@@ -784,8 +784,8 @@ public class PlayerProfile : MonoBehaviour {
 		int mod = 6;
 		int i = 0;
 		while (weapHash > 0) {
-			int j = weapHash % mod;
-			weapons[i].upgrade = Mathf.Max(weapons[i].upgrade, j);
+			int digit = weapHash % mod;
+			weapons[i].upgrade = Mathf.Max(weapons[i].upgrade, digit);
 			weapHash /= mod;
 			i ++;
 		}
@@ -811,8 +811,8 @@ public class PlayerProfile : MonoBehaviour {
 		int mod = 3;
 		int i = 0;
 		while (armorHash > 0) {
-			int j = armorHash % mod;
-			armors[i].upgrade = Mathf.Max(armors[i].upgrade, j);
+			int digit = armorHash % mod;
+			armors[i].upgrade = Mathf.Max(armors[i].upgrade, digit);
 			armorHash /= mod;
 			i ++;
 		}

@@ -777,8 +777,8 @@ public class PlayerProfile : MonoBehaviour {
 
 	/// <summary>
 	/// Reads the base-6 digits back from the lowest up. Upgrades only ever rise, because each slot
-	/// takes the larger of its local and remote values. Stops at the first zero remainder of the
-	/// whole value, so trailing zero digits leave their weapons untouched.
+	/// takes the larger of its local and remote values. Stops once what is left of the value is
+	/// zero, not at a zero digit, so trailing zero digits leave their weapons untouched.
 	/// </summary>
 	private void UnpackWeapHash(int weapHash) {
 		int mod = 6;

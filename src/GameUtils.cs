@@ -74,18 +74,18 @@ public class GameUtils
 	/// Scales out to endScale over half the duration, then back to startScale over the other half.
 	/// It must run as a coroutine.
 	/// </summary>
-	public static IEnumerator TweenScaleGO(GameObject obj, Vector3 startScale, Vector3 endScale, float duration, float delay = 0)
+	public static IEnumerator TweenScaleGO(GameObject target, Vector3 startScale, Vector3 endScale, float duration, float delay = 0)
 	{
 		if (delay > 0)
 			yield return new WaitForSeconds(delay);
 		TweenScale tw;
-		tw = TweenScale.Begin(obj, duration*0.5f, endScale);
+		tw = TweenScale.Begin(target, duration*0.5f, endScale);
 		tw.from = startScale;
 		yield return new WaitForSeconds(duration*0.5f);
 		// Waits to the frame end so the first tween has finished before the reverse tween replaces
 		// it.
 		yield return new WaitForEndOfFrame();
-		tw = TweenScale.Begin(obj, duration*0.5f, startScale);
+		tw = TweenScale.Begin(target, duration*0.5f, startScale);
 		tw.from = endScale;
     }
     

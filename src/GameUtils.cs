@@ -26,14 +26,14 @@ public class GameUtils
         float minDistance = 20;
         foreach (Transform spawnpoint in spawnpoints)
         {
-            List<GameObject> tmp = FactionManager.GetObjectsFromFaction("Player");
-            if (GalraTix.Utils.CheckDistanceToList(spawnpoint.gameObject, tmp, minDistance))
+            List<GameObject> factionMembers = FactionManager.GetObjectsFromFaction("Player");
+            if (GalraTix.Utils.CheckDistanceToList(spawnpoint.gameObject, factionMembers, minDistance))
                 continue;
-            tmp = FactionManager.GetObjectsFromFaction("Team A");
-            if (GalraTix.Utils.CheckDistanceToList(spawnpoint.gameObject, tmp, minDistance))
+            factionMembers = FactionManager.GetObjectsFromFaction("Team A");
+            if (GalraTix.Utils.CheckDistanceToList(spawnpoint.gameObject, factionMembers, minDistance))
                 continue;
-            tmp = FactionManager.GetObjectsFromFaction("Team B");
-            if (GalraTix.Utils.CheckDistanceToList(spawnpoint.gameObject, tmp, minDistance))
+            factionMembers = FactionManager.GetObjectsFromFaction("Team B");
+            if (GalraTix.Utils.CheckDistanceToList(spawnpoint.gameObject, factionMembers, minDistance))
                 continue;
             freeSpawns.Add(spawnpoint);
         }

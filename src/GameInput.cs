@@ -83,8 +83,8 @@ public class GameInput : MonoBehaviour {
 			// non-finite.
 			float width = (float)Screen.width / Screen.dpi;
 			float height = (float)Screen.height / Screen.dpi;
-			float num = Mathf.Sqrt(Mathf.Pow(width, 2f) + Mathf.Pow(height, 2f));
-			screenFactor = num / 6f;
+			float diagonal = Mathf.Sqrt(Mathf.Pow(width, 2f) + Mathf.Pow(height, 2f));
+			screenFactor = diagonal / 6f;
 			
 			if (screenFactor > 1f)
 			{
@@ -374,20 +374,12 @@ public class GameInput : MonoBehaviour {
 	/// </summary>
 	public static float GetMoveAxisVertical()
 	{
-		float axis;
-		
-		axis = Input.GetAxis("Vertical") + Input.GetAxis("Vertical2");
-	
-		return axis;
+		return Input.GetAxis("Vertical") + Input.GetAxis("Vertical2");
 	}
 	
 	public static float GetMoveAxisHorizontal()
 	{
-		float axis;
-		
-		axis = Input.GetAxis("Horizontal") + Input.GetAxis("Horizontal2");
-	
-		return axis;
+		return Input.GetAxis("Horizontal") + Input.GetAxis("Horizontal2");
 	}
 	
 	public static float GetRotateAxisX()
@@ -638,7 +630,7 @@ public class GameInput : MonoBehaviour {
 			{
 				GameInput.UIWeaponIcon icon = Instance.weaponIcons[i];
 				
-				// Exact ordinal-style comparison; a null weaponName in an icon entry throws here.
+				// Culture-sensitive comparison; a null weaponName in an icon entry throws here.
 				if (icon.weaponName.CompareTo(weaponName) == 0)
 				{
 					// The cast yields null for textures that are not Texture2D, which clears the

@@ -194,20 +194,20 @@ public class GameManager : MonoBehaviour {
             if (gameMode == "TDM" || missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.TEAM_DEATHMATCH)
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.team_1.spawnPoints);
-                myPlayer.shooter = (GameObject)Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                myPlayer.shooter = Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 myPlayer.shooter.name = myPlayer.name;
             }
             else
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.allSpawnPoints);
-                myPlayer.shooter = (GameObject)Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                myPlayer.shooter = Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 myPlayer.shooter.name = myPlayer.name;
             }
         }
         else
         {
             Transform spawnpoint = GetFreeSpawnPoint(room.team_2.spawnPoints);
-            myPlayer.shooter = (GameObject)Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+            myPlayer.shooter = Instantiate(myPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
             myPlayer.shooter.name = myPlayer.name;
         }
 
@@ -243,20 +243,20 @@ public class GameManager : MonoBehaviour {
             if (gameMode == "TDM" || missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.TEAM_DEATHMATCH)
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.team_1.spawnPoints);
-                aiPlayer.shooter = (GameObject)Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                aiPlayer.shooter = Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 aiPlayer.shooter.name = aiPlayer.name;
             }
             else
             {
                 Transform spawnpoint = GetFreeSpawnPoint(room.allSpawnPoints);
-                aiPlayer.shooter = (GameObject)Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+                aiPlayer.shooter = Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
                 aiPlayer.shooter.name = aiPlayer.name;
             }
         }
         else
         {
             Transform spawnpoint = GetFreeSpawnPoint(room.team_2.spawnPoints);
-            aiPlayer.shooter = (GameObject)Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
+            aiPlayer.shooter = Instantiate(aiPlayerPrefab, spawnpoint.position, spawnpoint.rotation);
             aiPlayer.shooter.name = aiPlayer.name;
         }
         
@@ -264,7 +264,7 @@ public class GameManager : MonoBehaviour {
         // chosen; otherwise a roll above 75 (24 of 0..99) allows it.
         aiPlayer.shooter.BroadcastMessage("SetWeapon", GetWeaponFromWeaponMode(false, missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.KILL_ENEMIES || Random.Range(0,100) > 75));
         // Name tags are shown only over Team A bots.
-        aiPlayer.shooter.GetComponent<DrawPlayerName>().enabled = (aiPlayer.teamName == room.team_1.teamName) ? true : false;
+        aiPlayer.shooter.GetComponent<DrawPlayerName>().enabled = aiPlayer.teamName == room.team_1.teamName;
 
         AIController.AiDifficulty diff = AIController.AiDifficulty.NORMAL;
         if (gameWeaponMode.Contains("Chaos") || gameWeaponMode.Contains("Impossible"))
@@ -338,46 +338,46 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public static string GetWeaponFromWeaponMode(bool player = true, bool includeRpg = false)
     {
-        string choise = weapons[1];
+        string choice = weapons[1];
         if (gameWeaponMode.Contains("All weapons"))
         {
             if (player)
-                choise = weapons[1];
+                choice = weapons[1];
             else
-                choise = weapons[Random.Range(0, weapons.Length - (includeRpg ? 0 : 1))];
+                choice = weapons[Random.Range(0, weapons.Length - (includeRpg ? 0 : 1))];
         }
         else if (gameWeaponMode.Contains("Rand"))
         {
             if (player)
-                choise = weapons[Random.Range(0, weapons.Length)];
+                choice = weapons[Random.Range(0, weapons.Length)];
             else
-                choise = weapons[Random.Range(0, weapons.Length - 1)];
+                choice = weapons[Random.Range(0, weapons.Length - 1)];
         }
         else if (gameWeaponMode.Contains("RPG"))
         {
-            choise = weapons[5];
+            choice = weapons[5];
         }
         else if (gameWeaponMode.Contains("Sniper"))
         {
-            choise = weapons[4];
+            choice = weapons[4];
         }
         else if (gameWeaponMode.Contains("Machine gun"))
         {
-            choise = weapons[2];
+            choice = weapons[2];
         }
         else if (gameWeaponMode.Contains("Pistol"))
         {
-            choise = weapons[0];
+            choice = weapons[0];
         }
         else if (gameWeaponMode.Contains("Impossible"))
         {
             if (player)
-                choise = weapons[Random.Range(0, weapons.Length)];
+                choice = weapons[Random.Range(0, weapons.Length)];
             else
-                choise = weapons[5];
+                choice = weapons[5];
         }
         
-        return choise;
+        return choice;
     }
 
     /// <summary>
@@ -393,24 +393,24 @@ public class GameManager : MonoBehaviour {
         float minDistance = 15;
         foreach (Transform spawnpoint in spawnpoints)
         {
-            bool canSpawn = true;
-            bool canSpawn2 = true;
+            bool outsideFarDistance = true;
+            bool outsideMinDistance = true;
             for (int i = 0; i < players.Count; i++) {
                 if (players[i].shooter == null)
                     continue;
                 if (Vector3.Distance(spawnpoint.position, players[i].shooter.transform.position) < minDistance) {
-                    canSpawn = false;
-                    canSpawn2 = false;
+                    outsideFarDistance = false;
+                    outsideMinDistance = false;
                     break;
                 }
                 if (Vector3.Distance(spawnpoint.position, players[i].shooter.transform.position) < farDistance) {
-                    canSpawn = false;
+                    outsideFarDistance = false;
                 }
             }
-            if (canSpawn) {
+            if (outsideFarDistance) {
                 freeSpawnpointsFar.Add(spawnpoint);
             }
-            if (canSpawn2) {
+            if (outsideMinDistance) {
                 freeSpawnpoints.Add(spawnpoint);
             }
         }

@@ -127,7 +127,7 @@ public class PlayerProfile : MonoBehaviour {
 	[NonSerialized]		public bool					foundLeaderboard;
 	private CallResult<LeaderboardFindResult_t> m_KillsLeaderboardFindResult;
 	[NonSerialized]		public SteamLeaderboard_t	killsLeaderboard;
-	[NonSerialized]		public bool					foundLeaderboard2;
+	[NonSerialized]		public bool					foundKillsLeaderboard;
 
 	private bool						m_bRequestedStats;
 	protected Callback<UserStatsReceived_t> m_UserStatsReceived;
@@ -178,11 +178,11 @@ public class PlayerProfile : MonoBehaviour {
 	
 	private void OnKillsLeaderboardFind(LeaderboardFindResult_t pCallback, bool bIOFailure) {
 		if (bIOFailure || pCallback.m_bLeaderboardFound == 0) {
-			foundLeaderboard2 = false;
+			foundKillsLeaderboard = false;
 		}
 		else {
 			killsLeaderboard = pCallback.m_hSteamLeaderboard;
-			foundLeaderboard2 = true;
+			foundKillsLeaderboard = true;
 		}
 	}
 
@@ -609,7 +609,7 @@ public class PlayerProfile : MonoBehaviour {
 			SteamUserStats.UploadLeaderboardScore(this.leaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, GetLevel(), null, 0);
 		}
 		
-		if (SteamManager.Initialized && foundLeaderboard2 && dirtyKills) {
+		if (SteamManager.Initialized && foundKillsLeaderboard && dirtyKills) {
 			SteamUserStats.UploadLeaderboardScore(this.killsLeaderboard, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, TotalKills, null, 0);
 		}
 		
@@ -777,15 +777,15 @@ public class PlayerProfile : MonoBehaviour {
 
 	/// <summary>
 	/// Reads the base-6 digits back from the lowest up. Upgrades only ever rise, because each slot
-	/// takes the larger of its local and remote values. Stops at the first zero remainder of the
-	/// whole value, so trailing zero digits leave their weapons untouched.
+	/// takes the larger of its local and remote values. Stops once what is left of the value is
+	/// zero, not at a zero digit, so trailing zero digits leave their weapons untouched.
 	/// </summary>
 	private void UnpackWeapHash(int weapHash) {
 		int mod = 6;
 		int i = 0;
 		while (weapHash > 0) {
-			int j = weapHash % mod;
-			weapons[i].upgrade = Mathf.Max(weapons[i].upgrade, j);
+			int digit = weapHash % mod;
+			weapons[i].upgrade = Mathf.Max(weapons[i].upgrade, digit);
 			weapHash /= mod;
 			i ++;
 		}
@@ -811,8 +811,8 @@ public class PlayerProfile : MonoBehaviour {
 		int mod = 3;
 		int i = 0;
 		while (armorHash > 0) {
-			int j = armorHash % mod;
-			armors[i].upgrade = Mathf.Max(armors[i].upgrade, j);
+			int digit = armorHash % mod;
+			armors[i].upgrade = Mathf.Max(armors[i].upgrade, digit);
 			armorHash /= mod;
 			i ++;
 		}

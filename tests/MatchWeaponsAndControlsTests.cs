@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Match jobs: weapons in hand, pickups, touch controls, ladders, room flags and factions.
+/// Match play: weapons in hand, pickups, touch controls, ladders, room flags and factions.
 /// Every test gets into a match as the program does; the engine stand-in's physics sends the trigger messages.
 /// </summary>
 public class MatchWeaponsAndControlsTests : GameTest
@@ -43,7 +43,7 @@ public class MatchWeaponsAndControlsTests : GameTest
         for (int i = 0; i < 600 && Engine.LoadedScene != map; i++)
             Engine.Step();
         Assert.Equal(map, Engine.LoadedScene);
-        MatchTests.StopBots(); // the bots hold their fire: these jobs are the player's own
+        MatchTests.StopBots(); // the bots hold their fire: these tests are the player's own
         Settle(10);
         Click("RoomMenu/JoinTeam1Button");
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Main menu jobs: gifts, missions, online, the change-username panel and the name
+/// The main menu: gifts, missions, online, the change-username panel and the name
 /// popup, Back and Escape with the popups, and the chat commands of a test build.
 /// </summary>
 public class MenuGiftsMissionsOnlineTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Main menu jobs: start, options, weapons shop, skins, armour shop and profile, run through the example's
+/// The main menu: start, options, weapons shop, skins, armour shop and profile, run through the example's
 /// menu scene with real clicks.
 /// </summary>
 public class MenuTests : GameTest

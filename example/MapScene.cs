@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public static partial class Scenes
 {
-    /// <summary>Weapons every shooter carries (the profile's weapons, the bots' RPG and a knife).</summary>
+    /// <summary>Weapons every shooter carries: the profile's weapons (a bot also carries the RPG).</summary>
     public static readonly string[] PlayerWeapons = { "Pistol", "Smg", "Minigun", "Shotgun", "PDR", "Pulser", "Revolver", "Slugger", "Smg2", "Sniper", "HMG", "Grenade" };
 
     /// <summary>The weapons a bot can be given (GameManager.weapons).</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine): Input, Time, Screen, Application, GUI, Debug, Random, SystemInfo, Physics, attributes and enums.
+// Stand-in for Unity's engine (UnityEngine): Input, Time, Screen, Application, GUI, Debug, Random, SystemInfo, attributes and enums.
 using System;
 using System.Collections.Generic;
 using System.Linq;

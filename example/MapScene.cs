@@ -116,7 +116,7 @@ public static partial class Scenes
     {
         if (GlobalManager.Instance == null)
         {
-            GameObject global = (GameObject)Object.Instantiate(BuildGlobalManagerPrefab(), Vector3.zero, Quaternion.identity);
+            GameObject global = Object.Instantiate(BuildGlobalManagerPrefab(), Vector3.zero, Quaternion.identity);
             Object.DontDestroyOnLoad(global);
             GlobalManager manager = global.GetComponent<GlobalManager>();
             GlobalManager.Instance = manager;
@@ -125,7 +125,7 @@ public static partial class Scenes
         }
         if (VOManager.Instance == null)
         {
-            GameObject vo = (GameObject)Object.Instantiate(BuildVOManagerPrefab(), Vector3.zero, Quaternion.identity);
+            GameObject vo = Object.Instantiate(BuildVOManagerPrefab(), Vector3.zero, Quaternion.identity);
             Object.DontDestroyOnLoad(vo);
         }
     }

@@ -280,7 +280,7 @@ public static class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
             return null;
         }
-        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
         foreach (PhotonView view in go.GetComponentsInChildren<PhotonView>(true))
         {
             view.owner = player;

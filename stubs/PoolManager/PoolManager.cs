@@ -111,7 +111,7 @@ namespace PathologicalGames
 
         Transform NewInstance(PrefabPool prefabPool, Vector3 pos, Quaternion rot)
         {
-            GameObject go = (GameObject)Object.Instantiate(prefabPool.prefab.gameObject, pos, rot);
+            GameObject go = Object.Instantiate(prefabPool.prefab.gameObject, pos, rot);
             go.transform.parent = group;
             return go.transform;
         }

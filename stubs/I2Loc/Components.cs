@@ -24,8 +24,7 @@ namespace I2.Loc
         // The term's text in the current language, or the term itself when there is none.
         public static string Get(string Term)
         {
-            string text = LocalizationManager.GetTermTranslation(Term);
-            return text ?? Term;
+            return LocalizationManager.GetTermTranslation(Term) ?? Term;
         }
     }
 }
